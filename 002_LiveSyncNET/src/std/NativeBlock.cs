@@ -1,0 +1,24 @@
+/*
+ * Declares a 64-byte opaque value type for a native object, whose NativeDestroy passes its own
+ * address to Module1.asb as a NativeObject pointer.
+ */
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+
+namespace std
+{
+	[StructLayout(LayoutKind.Sequential, Size=64)]
+	[UnsafeValueType]
+	[NativeCppClass]
+	internal struct NativeBlock
+	{
+		private long data;
+
+		[SpecialName()]
+		public unsafe static void NativeDestroy(NativeBlock* block)
+		{
+			Module1.asb((NativeObject*)block);
+		}
+	}
+}
