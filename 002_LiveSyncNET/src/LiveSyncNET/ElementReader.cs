@@ -43,39 +43,4 @@ public unsafe partial class ElementReader : IDisposable {
    }
 }
 
-public sealed unsafe partial class AnimationReader : ElementReader {
-
-   /// <summary>
-   /// A non-owning typed view. The base ElementReader releases the handles.
-   /// </summary>
-   internal LiveSync.AnimationReader* animation_reader;
-
-   private void DisposeAnimationReader()
-   {
-      animation_reader = null;
-   }
-
-   private void FinalizeAnimationReader()
-   {
-      animation_reader = null;
-   }
-
-   [HandleProcessCorruptedStateExceptions]
-   protected sealed override void Dispose( [MarshalAs( UnmanagedType.U1 )]bool managed_dispose )
-   {
-      if ( managed_dispose ) {
-         try {
-            DisposeAnimationReader();
-         } finally {
-            base.Dispose ( true );
-         }
-      } else {
-         try {
-            FinalizeAnimationReader();
-         } finally {
-            base.Dispose ( false );
-         }
-      }
-   }
-}
 } // LiveSyncNET

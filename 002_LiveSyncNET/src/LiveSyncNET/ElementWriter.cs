@@ -47,39 +47,4 @@ public unsafe partial class ElementWriter : IDisposable {
    }
 }
 
-public sealed unsafe partial class AnimationWriter : ElementWriter {
-
-   /// <summary>
-   /// A non-owning typed view into the writer.
-   /// </summary>
-   internal LiveSync.AnimationWriter* animation_writer;
-
-   private void DisposeAnimationWriter()
-   {
-      animation_writer = null;
-   }
-
-   private void FinalizeAnimationWriter()
-   {
-      animation_writer = null;
-   }
-
-   [HandleProcessCorruptedStateExceptions]
-   protected sealed override void Dispose( [MarshalAs( UnmanagedType.U1 )]bool managed_dispose )
-   {
-      if ( managed_dispose ) {
-         try {
-            DisposeAnimationWriter();
-         } finally {
-            base.Dispose ( true );
-         }
-      } else {
-         try {
-            FinalizeAnimationWriter();
-         } finally {
-            base.Dispose ( false );
-         }
-      }
-   }
-}
 } // LiveSyncNET

@@ -1,0 +1,114 @@
+/*
+ * Stand-in for the native LiveSync layer (see README): the COLLADA exporter. It writes the meshes,
+ * materials, lights and cameras of a document as a COLLADA 1.4 .dae (XML) file.
+ */
+using System.Globalization;
+using System.Xml.Linq;
+
+namespace LiveSync.Collada
+{
+	public sealed class Settings
+	{
+		public string OutputFileName = "";
+		public bool CollectTextures, EmbedTextures, ExportNodes = true, ExportLights = true, StrictMode, CreateFakeAlbedo;
+		public string PluginName = "";
+		public byte[] Thumbnail;
+		public readonly Dictionary<string, string> Extras = new();
+	}
+
+	public static class Exporter
+	{
+		private static readonly XNamespace ns = "http://www.collada.org/2005/11/COLLADASchema";
+		private static string Join(IEnumerable<double> values) => string.Join(" ", values.Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
+		private static double[] Get(ElementData e, string key, params double[] fallback) => e.Values.TryGetValue(key, out var v) ? v : fallback;
+
+		public static bool Save(Settings settings, DocumentData document)
+		{
+			if (string.IsNullOrEmpty(settings.OutputFileName) || document == null) return false;
+			var elements = document.Elements.Values.OrderBy(e => e.Id).ToList();
+			var meshes = elements.Where(e => e.Type == Module1.agn).ToList();
+			var materials = elements.Where(e => e.Type == Module1.agw).ToList();
+			var lights = settings.ExportLights ? elements.Where(e => e.Type == Module1.agr).ToList() : new();
+			var cameras = elements.Where(e => e.Type == Module1.agt).ToList();
+
+			var effects = new XElement(ns + "library_effects");
+			var libMaterials = new XElement(ns + "library_materials");
+			foreach (var m in materials)
+			{
+				effects.Add(new XElement(ns + "effect", new XAttribute("id", $"effect{m.Id}"),
+					new XElement(ns + "profile_COMMON", new XElement(ns + "technique", new XAttribute("sid", "common"),
+						new XElement(ns + "lambert", new XElement(ns + "diffuse", new XElement(ns + "color", Join(Get(m, "color", 0.8, 0.8, 0.8, 1)))))))));
+				libMaterials.Add(new XElement(ns + "material", new XAttribute("id", $"material{m.Id}"), new XAttribute("name", m.Name),
+					new XElement(ns + "instance_effect", new XAttribute("url", $"#effect{m.Id}"))));
+			}
+
+			var geometries = new XElement(ns + "library_geometries");
+			var scene = new XElement(ns + "visual_scene", new XAttribute("id", "scene"));
+			foreach (var mesh in meshes)
+			{
+				var positions = Get(mesh, "positions");
+				var indices = Get(mesh, "indices");
+				string id = $"mesh{mesh.Id}";
+				geometries.Add(new XElement(ns + "geometry", new XAttribute("id", id), new XAttribute("name", mesh.Name),
+					new XElement(ns + "mesh",
+						new XElement(ns + "source", new XAttribute("id", id + "-positions"),
+							new XElement(ns + "float_array", new XAttribute("id", id + "-array"), new XAttribute("count", positions.Length), Join(positions)),
+							new XElement(ns + "technique_common", new XElement(ns + "accessor", new XAttribute("source", $"#{id}-array"), new XAttribute("count", positions.Length / 3), new XAttribute("stride", 3),
+								new XElement(ns + "param", new XAttribute("name", "X"), new XAttribute("type", "float")),
+								new XElement(ns + "param", new XAttribute("name", "Y"), new XAttribute("type", "float")),
+								new XElement(ns + "param", new XAttribute("name", "Z"), new XAttribute("type", "float"))))),
+						new XElement(ns + "vertices", new XAttribute("id", id + "-vertices"),
+							new XElement(ns + "input", new XAttribute("semantic", "POSITION"), new XAttribute("source", $"#{id}-positions"))),
+						new XElement(ns + "triangles", new XAttribute("count", indices.Length / 3), new XAttribute("material", "m"),
+							new XElement(ns + "input", new XAttribute("semantic", "VERTEX"), new XAttribute("source", $"#{id}-vertices"), new XAttribute("offset", 0)),
+							new XElement(ns + "p", Join(indices))))));
+				var material = Get(mesh, "material", ulong.MaxValue);
+				var instance = new XElement(ns + "instance_geometry", new XAttribute("url", "#" + id));
+				if (material.Length > 0 && materials.Any(m => m.Id == (ulong)material[0]))
+					instance.Add(new XElement(ns + "bind_material", new XElement(ns + "technique_common",
+						new XElement(ns + "instance_material", new XAttribute("symbol", "m"), new XAttribute("target", $"#material{(ulong)material[0]}")))));
+				var node = new XElement(ns + "node", new XAttribute("id", $"node{mesh.Id}"), new XAttribute("name", mesh.Name));
+				if (mesh.Values.TryGetValue("transform", out var matrix)) node.Add(new XElement(ns + "matrix", Join(matrix)));
+				node.Add(instance);
+				scene.Add(node);
+			}
+
+			var libLights = new XElement(ns + "library_lights");
+			foreach (var light in lights)
+			{
+				libLights.Add(new XElement(ns + "light", new XAttribute("id", $"light{light.Id}"), new XAttribute("name", light.Name),
+					new XElement(ns + "technique_common", new XElement(ns + "point", new XElement(ns + "color", Join(Get(light, "color", 1, 1, 1).Take(3)))))));
+				scene.Add(new XElement(ns + "node", new XAttribute("id", $"node{light.Id}"),
+					new XElement(ns + "translate", Join(Get(light, "position", 0, 0, 0))),
+					new XElement(ns + "instance_light", new XAttribute("url", $"#light{light.Id}"))));
+			}
+
+			var libCameras = new XElement(ns + "library_cameras");
+			foreach (var camera in cameras)
+			{
+				libCameras.Add(new XElement(ns + "camera", new XAttribute("id", $"camera{camera.Id}"), new XAttribute("name", camera.Name),
+					new XElement(ns + "optics", new XElement(ns + "technique_common", new XElement(ns + "perspective",
+						new XElement(ns + "xfov", Join(Get(camera, "fov", 50))))))));
+				scene.Add(new XElement(ns + "node", new XAttribute("id", $"node{camera.Id}"),
+					new XElement(ns + "lookat", Join(Get(camera, "eye", 0, 0, 0).Concat(Get(camera, "target", 0, 0, -1)).Concat(Get(camera, "up", 0, 0, 1)))),
+					new XElement(ns + "instance_camera", new XAttribute("url", $"#camera{camera.Id}"))));
+			}
+
+			var asset = new XElement(ns + "asset",
+				new XElement(ns + "contributor", new XElement(ns + "authoring_tool", settings.PluginName)),
+				new XElement(ns + "created", DateTime.UtcNow.ToString("s")),
+				new XElement(ns + "up_axis", "Z_UP"));
+			var root = new XElement(ns + "COLLADA", new XAttribute("version", "1.4.1"), asset, libCameras, libLights, effects, libMaterials, geometries,
+				new XElement(ns + "library_visual_scenes", scene),
+				new XElement(ns + "scene", new XElement(ns + "instance_visual_scene", new XAttribute("url", "#scene"))));
+			if (settings.Extras.Count > 0)
+				root.Add(new XElement(ns + "extra", new XElement(ns + "technique", new XAttribute("profile", "LiveSync"),
+					settings.Extras.Select(x => new XElement(ns + "param", new XAttribute("name", x.Key), x.Value)))));
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(settings.OutputFileName)));
+			root.Save(settings.OutputFileName);
+			if (settings.Thumbnail != null)
+				File.WriteAllBytes(Path.ChangeExtension(settings.OutputFileName, ".png"), settings.Thumbnail);
+			return true;
+		}
+	}
+}

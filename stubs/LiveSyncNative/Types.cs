@@ -1,0 +1,87 @@
+/*
+ * Stand-in for the native LiveSync layer (not in the repo; see README): the structs that
+ * LiveSyncNET points at. Each struct is a small native block whose first field is a handle into
+ * Handles, where the managed object that does the work lives.
+ */
+using System.Runtime.InteropServices;
+
+namespace LiveSync
+{
+	public enum DocumentType { LiveSync = 0, Enhanced = 1, All = 0xFF }
+	public enum LoggerLevel { ExtraVerbose = 0, Info = 1, Success = 2, Perf = 3, Warning = 4, Error = 5 }
+	public enum MeshBufferSemantic { Indices, Positions, Normals, Uvs0, Uvs1, Uvs2, Uvs3, Color0, Color1, Color2, Color3, Data, Tangent, BlendInfo }
+
+	/// <summary>Keeps the managed objects that native blocks refer to by handle.</summary>
+	public static unsafe class Handles
+	{
+		private static readonly Dictionary<int, object> objects = new();
+		private static int next;
+
+		public static T* New<T>(object value) where T : unmanaged
+		{
+			T* block = (T*)NativeMemory.AllocZeroed((nuint)sizeof(T));
+			lock (objects) { objects[++next] = value; *(int*)block = next; }
+			return block;
+		}
+
+		public static object Get(void* block)
+		{
+			lock (objects) return block == null ? null : objects.GetValueOrDefault(*(int*)block);
+		}
+
+		public static void Free(void* block)
+		{
+			if (block == null) return;
+			lock (objects) objects.Remove(*(int*)block);
+			NativeMemory.Free(block);
+		}
+	}
+
+	public struct ElementWriter { internal int handle; }
+	public struct ElementReader { internal int handle; }
+	public struct AnimationWriter { internal int handle; }
+	public struct AnimationReader { internal int handle; }
+	public struct CameraWriter { internal int handle; }
+	public struct CameraReader { internal int handle; }
+	public struct EnvironmentWriter { internal int handle; }
+	public struct EnvironmentReader { internal int handle; }
+	public struct HeaderReader { internal int handle; }
+	public struct HierarchyWriter { internal int handle; }
+	public struct HierarchyReader { internal int handle; }
+	public struct LightWriter { internal int handle; }
+	public struct LightReader { internal int handle; }
+	public struct MaterialWriter { internal int handle; }
+	public struct MaterialReader { internal int handle; }
+	public struct MeshWriter { internal int handle; }
+	public struct MeshReader { internal int handle; }
+	public struct StatsWriter { internal int handle; }
+	public struct StatsReader { internal int handle; }
+	public struct TextureWriter { internal int handle; }
+	public struct TextureReader { internal int handle; }
+	public struct ViewWriter { internal int handle; }
+	public struct ViewReader { internal int handle; }
+	public struct Asset { internal int handle; }
+	public struct CameraAsset { internal int handle; }
+	public struct EnvironmentAsset { internal int handle; }
+	public struct LightAsset { internal int handle; }
+	public struct MaterialAsset { internal int handle; }
+	public struct MeshAsset { internal int handle; }
+	public struct TextureAsset { internal int handle; }
+	public struct DocumentWriter { internal int handle; }
+	public struct DocumentReader { internal int handle; }
+
+	namespace Ui
+	{
+		public struct SpinnerWindow { internal int handle; }
+	}
+}
+
+namespace std
+{
+	public struct NativeObject { internal int handle; }
+	public struct NativeBlock32B { internal int handle; }
+	public struct AssetSharedPtr { internal int handle; }
+	public struct dd { internal int handle; }
+}
+
+public struct HWND__ { internal int unused; }
