@@ -51,8 +51,8 @@ namespace LiveSync
 			info->process_id = app.ProcessId; info->hwnd = app.Hwnd;
 			info->major = app.Version.Major; info->minor = app.Version.Minor;
 			info->build = Math.Max(app.Version.Build, 0); info->revision = Math.Max(app.Version.Revision, 0);
-			var path = (app.Executable ?? "").AsSpan(0, Math.Min((app.Executable ?? "").Length, 259));
-			path.CopyTo(new Span<char>(info->executable, 260));
+			var path = app.Executable ?? "";
+			path.AsSpan(0, Math.Min(path.Length, 259)).CopyTo(new Span<char>(info->executable, 260));
 			return info;
 		}
 
@@ -64,9 +64,15 @@ namespace LiveSync
 				app.Received.Add((id, data));
 				sent++;
 			}
-			foreach (var listener in Listeners.Values.ToList())
-				listener((ulong)id, data, id.ToString());
+			CallListeners((ulong)id, data);
 			return sent;
+		}
+
+		internal static bool CallListeners(ulong id, ulong data)
+		{
+			foreach (var listener in Listeners.Values.ToList())
+				listener(id, data, ((Notification)id).ToString());
+			return Listeners.Count > 0;
 		}
 	}
 }
@@ -133,9 +139,5 @@ public static unsafe partial class Module1
 	/// <summary>Removes every listener; true when there were none left to remove.</summary>
 	public static bool IsDefaultState() { LiveSync.ActApp.Listeners.Clear(); return true; }
 	/// <summary>Calls every listener with the notification; false when none is registered.</summary>
-	public static bool CompareGuidPair(ulong id, ulong data)
-	{
-		foreach (var listener in LiveSync.ActApp.Listeners.Values.ToList()) listener(id, data, ((LiveSync.ActApp.Notification)id).ToString());
-		return LiveSync.ActApp.Listeners.Count > 0;
-	}
+	public static bool CompareGuidPair(ulong id, ulong data) => LiveSync.ActApp.CallListeners(id, data);
 }

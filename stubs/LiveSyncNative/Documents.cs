@@ -46,9 +46,6 @@ namespace LiveSync
 
 public static unsafe partial class Module1
 {
-	// Element type codes.
-	public static uint agm = 1, agn = 2, ago = 3, agp = 4, agq = 5, agr = 6, ags = 7, agt = 8, agu = 9, agv = 10, agw = 11;
-
 	/// <summary>Closes all documents of the type and app: they leave the store and the apps are told.</summary>
 	public static bool IsDocumentTypeSupported(LiveSync.DocumentType type, LiveSync.ActApp.ActAppType app)
 	{

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the native LiveSync layer (not in the repo; see README): the structs that
- * LiveSyncNET points at. Each struct is a small native block whose first field is a handle into
- * Handles, where the managed object that does the work lives.
+ * LiveSyncNET points at. Each struct is a small native block; Handles keeps, by the block's
+ * address, the managed object that does the work.
  */
 using System.Runtime.InteropServices;
 
@@ -11,28 +11,30 @@ namespace LiveSync
 	public enum LoggerLevel { ExtraVerbose = 0, Info = 1, Success = 2, Perf = 3, Warning = 4, Error = 5 }
 	public enum MeshBufferSemantic { Indices, Positions, Normals, Uvs0, Uvs1, Uvs2, Uvs3, Color0, Color1, Color2, Color3, Data, Tangent, BlendInfo }
 
-	/// <summary>Keeps the managed objects that native blocks refer to by handle.</summary>
+	/// <summary>
+	/// Keeps the managed object behind each native block, by the block's address, so that freeing a
+	/// plain value block (a buffer type, an app info copy) never drops another block's object.
+	/// </summary>
 	public static unsafe class Handles
 	{
-		private static readonly Dictionary<int, object> objects = new();
-		private static int next;
+		private static readonly Dictionary<IntPtr, object> objects = new();
 
 		public static T* New<T>(object value) where T : unmanaged
 		{
 			T* block = (T*)NativeMemory.AllocZeroed((nuint)sizeof(T));
-			lock (objects) { objects[++next] = value; *(int*)block = next; }
+			lock (objects) objects[(IntPtr)block] = value;
 			return block;
 		}
 
 		public static object Get(void* block)
 		{
-			lock (objects) return block == null ? null : objects.GetValueOrDefault(*(int*)block);
+			lock (objects) return objects.GetValueOrDefault((IntPtr)block);
 		}
 
 		public static void Free(void* block)
 		{
 			if (block == null) return;
-			lock (objects) objects.Remove(*(int*)block);
+			lock (objects) objects.Remove((IntPtr)block);
 			NativeMemory.Free(block);
 		}
 	}
