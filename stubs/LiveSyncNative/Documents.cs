@@ -20,6 +20,17 @@ namespace LiveSync
 		public int Hash() => HashCode.Combine(Id, Type, Name, string.Join(";", Values.Select(v => v.Key + string.Join(",", v.Value))), string.Join(";", Texts));
 	}
 
+	public unsafe struct Element
+	{
+		internal int handle;
+		private ElementData Data { get { fixed (Element* self = &this) return (ElementData)Handles.Get(self) ?? new(); } }
+		public uint get_type() => Data.Type;
+		public uint get_version() => Data.Version;
+		public ulong get_dirty() => Data.Dirty;
+		public int get_status() => Data.Status;
+		public ulong get_hash() => (ulong)Data.Hash();
+	}
+
 	public sealed class DocumentData
 	{
 		public Guid Id { get; set; }

@@ -83,9 +83,26 @@ namespace LiveSync
 		public int Hash;
 	}
 
+	public unsafe struct NativeHierarchyBuffer
+	{
+		internal int handle;
+		private List<HierarchyNodeData> Nodes { get { fixed (NativeHierarchyBuffer* self = &this) return Handles.Get(self) as List<HierarchyNodeData> ?? new(); } }
+		public void reset() => Nodes.Clear();
+		public ulong size() => (ulong)Nodes.Count;
+		public HierarchyNode* at(ulong index) => Handles.New<HierarchyNode>(Nodes[(int)index]);
+	}
+
 	public unsafe struct AnimatedBoneBufferView
 	{
 		internal int handle;
+		private List<AnimationKey> Keys { get { fixed (AnimatedBoneBufferView* self = &this) return Handles.Get(self) as List<AnimationKey> ?? new(); } }
+		public ulong size() => (ulong)Keys.Count;
+		public AnimationKey* at(ulong index)
+		{
+			var key = (AnimationKey*)NativeMemory.Alloc((nuint)sizeof(AnimationKey));
+			*key = Keys[(int)index];
+			return key;
+		}
 		public void native_clear_animated_nodes() { fixed (AnimatedBoneBufferView* self = &this) (Handles.Get(self) as List<AnimationKey>)?.Clear(); }
 		public void delete() { fixed (AnimatedBoneBufferView* self = &this) Handles.Free(self); }
 	}
@@ -118,15 +135,19 @@ namespace LiveSync
 
 namespace std
 {
-	public unsafe struct NativeHierarchyBuffer
-	{
-		internal int handle;
-		public void reset() { fixed (NativeHierarchyBuffer* self = &this) (LiveSync.Handles.Get(self) as List<LiveSync.HierarchyNodeData>)?.Clear(); }
-	}
-
 	public unsafe struct iterator_value_NodeIdBoneAnimationDataBucket
 	{
 		internal int handle;
+		private IEnumerator<KeyValuePair<ulong, List<LiveSync.AnimationKey>>> Items { get { fixed (iterator_value_NodeIdBoneAnimationDataBucket* self = &this) return (IEnumerator<KeyValuePair<ulong, List<LiveSync.AnimationKey>>>)LiveSync.Handles.Get(self); } }
+		/// <summary>An iterator over the buffer's node ids; a null buffer gives an empty one.</summary>
+		public static iterator_value_NodeIdBoneAnimationDataBucket* begin(LiveSync.AnimationBoneDataBufferView* buffer)
+		{
+			var bones = buffer != null ? LiveSync.Handles.Get(buffer) as Dictionary<ulong, List<LiveSync.AnimationKey>> : null;
+			return LiveSync.Handles.New<iterator_value_NodeIdBoneAnimationDataBucket>((bones ?? new()).GetEnumerator());
+		}
+		public bool next() => Items.MoveNext();
+		public ulong key() => Items.Current.Key;
+		public LiveSync.AnimatedBoneBufferView* value() => LiveSync.Handles.New<LiveSync.AnimatedBoneBufferView>(Items.Current.Value);
 		public void delete() { fixed (iterator_value_NodeIdBoneAnimationDataBucket* self = &this) LiveSync.Handles.Free(self); }
 	}
 }
