@@ -112,3 +112,15 @@ namespace LiveSync.Collada
 		}
 	}
 }
+
+public static unsafe partial class Module1
+{
+	public static LiveSync.Collada.ColladaSettings* NewColladaSettings() => LiveSync.Handles.New<LiveSync.Collada.ColladaSettings>(new LiveSync.Collada.Settings());
+
+	public static bool SaveAsCollada(LiveSync.Collada.ColladaSettings* settings, LiveSync.DocumentReader* reader) =>
+		settings != null && reader != null && LiveSync.Collada.Exporter.Save(settings->Data, reader->Data);
+
+	/// <summary>The native save dialog is not rebuilt: the user takes the offered name in the offered folder.</summary>
+	public static string DialogSaveAsCollada(string model_file_name, string initial_folder, IntPtr parent) =>
+		Path.Combine(initial_folder ?? "", Path.ChangeExtension(Path.GetFileName(model_file_name), ".dae"));
+}

@@ -31,6 +31,64 @@ namespace LiveSync
 		public ulong get_hash() => (ulong)Data.Hash();
 	}
 
+	/// <summary>A document opened for writing: elements written here are seen by its readers.</summary>
+	public unsafe struct DocumentWriter
+	{
+		internal int handle;
+		private DocumentData Data { get { fixed (DocumentWriter* self = &this) return (DocumentData)Handles.Get(self); } }
+		public Guid id() => Data?.Id ?? Guid.Empty;
+		public string name() => Data?.Name ?? "";
+		public uint push(bool wait) { var d = Data; if (d == null) return 0; foreach (var e in d.Elements.Values) e.Dirty = 0; return ++d.Pushes; }
+		public bool save(string file_name, bool overwrite)
+		{
+			if (Data is not { } d || (!overwrite && File.Exists(file_name))) return false;
+			File.WriteAllText(file_name, Documents.ToJson(d));
+			return true;
+		}
+		public bool delete_element(ulong id) => Data?.Elements.Remove(id) ?? false;
+		/// <summary>Creates the element, or opens it again as modified, and returns its writer.</summary>
+		public ElementWriter* write_element(ulong id, uint type, string name)
+		{
+			if (Data is not { } d) return null;
+			if (d.Elements.TryGetValue(id, out var e)) { e.Version++; e.Status = 2; }
+			else d.Elements[id] = e = new ElementData { Id = id, Type = type, Status = 1 };
+			e.Name = name ?? "";
+			e.Dirty++;
+			return Handles.New<ElementWriter>(e);
+		}
+		public void close() { if (Data is { } d) d.WriterOpen = false; fixed (DocumentWriter* self = &this) Handles.Free(self); }
+	}
+
+	public unsafe struct ElementWriter
+	{
+		internal int handle;
+		private ElementData Data { get { fixed (ElementWriter* self = &this) return (ElementData)Handles.Get(self); } }
+		public ulong id() => Data?.Id ?? 0;
+		public void set_values(string key, double[] values) { if (Data is { } e) e.Values[key] = (double[])values.Clone(); }
+		public void set_text(string key, string text) { if (Data is { } e) e.Texts[key] = text; }
+	}
+
+	public unsafe struct DocumentReader
+	{
+		internal int handle;
+		internal DocumentData Data { get { fixed (DocumentReader* self = &this) return (DocumentData)Handles.Get(self); } }
+		public ulong[] element_ids() => Data?.Elements.Keys.OrderBy(k => k).ToArray() ?? Array.Empty<ulong>();
+		public ElementReader* read_element(ulong id) => Data != null && Data.Elements.TryGetValue(id, out var e) ? Handles.New<ElementReader>(e) : null;
+		public void close() { fixed (DocumentReader* self = &this) Handles.Free(self); }
+	}
+
+	public unsafe struct ElementReader
+	{
+		internal int handle;
+		private ElementData Data { get { fixed (ElementReader* self = &this) return (ElementData)Handles.Get(self) ?? new(); } }
+		public ulong id() => Data.Id;
+		public uint type() => Data.Type;
+		public string name() => Data.Name;
+		public double[] values(string key) => Data.Values.TryGetValue(key, out var v) ? v : null;
+		public string text(string key) => Data.Texts.GetValueOrDefault(key);
+		public void release() { fixed (ElementReader* self = &this) Handles.Free(self); }
+	}
+
 	public sealed class DocumentData
 	{
 		public Guid Id { get; set; }
@@ -79,6 +137,25 @@ public static unsafe partial class Module1
 		LiveSync.Documents.Buffers[id] = (type, new byte[data_size], new byte[info_size]);
 		return id;
 	}
+
+	/// <summary>Creates a document for the app; a name that is already open for writing is refused.</summary>
+	public static LiveSync.DocumentWriter* CreateDocument(string name, LiveSync.DocumentType type, LiveSync.ActApp.ActAppType app, ulong capacity)
+	{
+		if (LiveSync.Documents.All.Values.Any(d => d.WriterOpen && d.Name == name)) return null;
+		var document = new LiveSync.DocumentData { Id = Guid.NewGuid(), Name = name, Type = type, App = app, Capacity = capacity, WriterOpen = true };
+		LiveSync.Documents.All[document.Id] = document;
+		return LiveSync.Handles.New<LiveSync.DocumentWriter>(document);
+	}
+
+	public static bool DeleteDocument(Guid id) => LiveSync.Documents.All.Remove(id);
+
+	public static LiveSync.DocumentReader* OpenDocument(Guid id) =>
+		LiveSync.Documents.All.TryGetValue(id, out var document) ? LiveSync.Handles.New<LiveSync.DocumentReader>(document) : null;
+
+	public static LiveSync.DocumentReader* OpenDocument(string name, LiveSync.DocumentType type, LiveSync.ActApp.ActAppType app) =>
+		LiveSync.Documents.Matching(type, app).FirstOrDefault(d => d.Name == name) is { } document ? OpenDocument(document.Id) : null;
+
+	public static List<LiveSync.DocumentData> ListDocuments(LiveSync.DocumentType type, LiveSync.ActApp.ActAppType app) => LiveSync.Documents.Matching(type, app).ToList();
 
 	public static void asb(std.NativeObject* block) => LiveSync.Handles.Free(block);
 	public static void ResetProperties(LiveSync.Properties* properties) => properties->clear_all_properties();

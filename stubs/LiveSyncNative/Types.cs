@@ -39,8 +39,6 @@ namespace LiveSync
 		}
 	}
 
-	public struct ElementWriter { internal int handle; }
-	public struct ElementReader { internal int handle; }
 	public struct AnimationWriter { internal int handle; }
 	public struct AnimationReader { internal int handle; }
 	public struct CameraWriter { internal int handle; }
@@ -69,12 +67,17 @@ namespace LiveSync
 	public struct MaterialAsset { internal int handle; }
 	public struct MeshAsset { internal int handle; }
 	public struct TextureAsset { internal int handle; }
-	public struct DocumentWriter { internal int handle; }
-	public struct DocumentReader { internal int handle; }
 
 	namespace Ui
 	{
-		public struct SpinnerWindow { internal int handle; }
+		/// <summary>The viewer's wait window is not rebuilt: the stand-in keeps its last message.</summary>
+		public unsafe struct SpinnerWindow
+		{
+			internal int handle;
+			public static SpinnerWindow* show(ulong parent_hwnd) => Handles.New<SpinnerWindow>(new string[1]);
+			public void set_message(string message) { fixed (SpinnerWindow* self = &this) ((string[])Handles.Get(self))[0] = message; }
+			public void close() { fixed (SpinnerWindow* self = &this) Handles.Free(self); }
+		}
 	}
 }
 

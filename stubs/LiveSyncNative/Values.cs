@@ -125,7 +125,7 @@ namespace LiveSync
 		public unsafe struct ColladaSettings
 		{
 			internal int handle;
-			internal Settings Data { get { fixed (ColladaSettings* self = &this) return (Settings)Handles.Get(self); } }
+			public Settings Data { get { fixed (ColladaSettings* self = &this) return (Settings)Handles.Get(self); } }
 			public void native_delete_settings() { if (Data is { } d) d.OutputFileName = ""; }
 			public void delete() { fixed (ColladaSettings* self = &this) Handles.Free(self); }
 			public string native_output_file_name() => Data?.OutputFileName ?? "";

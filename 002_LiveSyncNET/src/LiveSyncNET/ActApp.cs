@@ -11,7 +11,7 @@ namespace LiveSyncNET
     /// <summary>
     /// ActApp - a set of static methods to register, unregister, send and receive notificaitions.
     /// </summary>
-    public static class ActApp
+    public static partial class ActApp
     {
         /// <summary>
         /// Passes 0 as the last argument to the full overload, which is not shown.

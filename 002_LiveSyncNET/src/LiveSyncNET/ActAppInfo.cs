@@ -9,7 +9,7 @@ namespace LiveSyncNET {
    /// <summary>
    /// Owns a fixed 1592-byte native info block.
    /// </summary>
-   public sealed unsafe class ActAppInfo : IDisposable {
+   public sealed unsafe partial class ActAppInfo : IDisposable {
 
       internal LiveSync.ActApp.ActAppInfo *app_info;
 

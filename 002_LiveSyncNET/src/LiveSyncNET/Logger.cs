@@ -15,7 +15,7 @@ namespace LiveSyncNET
     /// Keeps the managed logger callback alive while it is in use.
     /// </summary>
     /// <seealso cref="LiveSyncNET.Logger" />
-    internal sealed class LoggerConsoleHelper : IDisposable
+    internal sealed partial class LoggerConsoleHelper : IDisposable
     {
         /// <summary>
         /// Holds the delegate so it cannot be collected while native code may still call it.
@@ -63,7 +63,7 @@ namespace LiveSyncNET
     /// This class is used by DLL internals
     /// C style logger. ie. logger supporting printf style entires.
     /// </summary>
-    public static class Logger
+    public static partial class Logger
     {
         /// <summary>
         /// Holds the helper so the registered logging callback stays alive; null means none is

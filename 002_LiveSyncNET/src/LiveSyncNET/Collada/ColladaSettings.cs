@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 
 namespace LiveSyncNET.Collada
 {
-    public sealed unsafe class ColladaSettings : IDisposable
+    public sealed unsafe partial class ColladaSettings : IDisposable
     {
         // The actual settings class
         internal LiveSync.Collada.ColladaSettings* settings;
@@ -76,6 +76,10 @@ namespace LiveSyncNET.Collada
                 }
                 GC.KeepAlive(this);
                 return result;
+            }            set
+            {
+                if (settings != null)
+                    settings->Data.OutputFileName = value ?? "";
             }
         }
 
