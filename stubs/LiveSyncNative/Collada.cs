@@ -62,11 +62,10 @@ namespace LiveSync.Collada
 						new XElement(ns + "triangles", new XAttribute("count", indices.Length / 3), new XAttribute("material", "m"),
 							new XElement(ns + "input", new XAttribute("semantic", "VERTEX"), new XAttribute("source", $"#{id}-vertices"), new XAttribute("offset", 0)),
 							new XElement(ns + "p", Join(indices))))));
-				var material = Get(mesh, "material", ulong.MaxValue);
 				var instance = new XElement(ns + "instance_geometry", new XAttribute("url", "#" + id));
-				if (material.Length > 0 && materials.Any(m => m.Id == (ulong)material[0]))
+				if (mesh.Texts.TryGetValue("material", out var material) && materials.Any(m => m.Id.ToString() == material))
 					instance.Add(new XElement(ns + "bind_material", new XElement(ns + "technique_common",
-						new XElement(ns + "instance_material", new XAttribute("symbol", "m"), new XAttribute("target", $"#material{(ulong)material[0]}")))));
+						new XElement(ns + "instance_material", new XAttribute("symbol", "m"), new XAttribute("target", $"#material{material}")))));
 				var node = new XElement(ns + "node", new XAttribute("id", $"node{mesh.Id}"), new XAttribute("name", mesh.Name));
 				if (mesh.Values.TryGetValue("transform", out var matrix)) node.Add(new XElement(ns + "matrix", Join(matrix)));
 				node.Add(instance);

@@ -16,7 +16,7 @@ public class LiveSyncNetTests
         ElementWriter mesh = writer.WriteElement(8, Element.TypeMesh, "Wall");
         mesh.SetValues("positions", 0, 0, 0, 1, 0, 0, 0, 1, 0);
         mesh.SetValues("indices", 0, 1, 2);
-        mesh.SetValues("material", 7);
+        mesh.SetText("material", "7");
         writer.Push(true);
 
         DocumentReader reader = DocumentOpener.OpenDocument(writer.DocumentId);

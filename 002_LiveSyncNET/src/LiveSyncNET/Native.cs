@@ -182,9 +182,17 @@ namespace LiveSyncNET
 
 	public sealed partial class SpinnerWindow
 	{
-		public unsafe SpinnerWindow(ulong parent_hwnd)
+		private readonly ulong parent_hwnd;
+
+		public SpinnerWindow(ulong parent_hwnd)
 		{
-			spinner_window = LiveSync.Ui.SpinnerWindow.show(parent_hwnd);
+			this.parent_hwnd = parent_hwnd;
+		}
+
+		public unsafe void Show()
+		{
+			if (spinner_window == null)
+				spinner_window = LiveSync.Ui.SpinnerWindow.show(parent_hwnd);
 		}
 
 		public unsafe string Message

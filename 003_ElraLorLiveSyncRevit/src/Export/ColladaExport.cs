@@ -163,7 +163,7 @@ public class ColladaExport
     /// Renders a 128-pixel PNG of the view through a temp file. The temp file is deleted after a
     /// successful read or after any exception.
     /// </summary>
-    private byte[]? GenerateThumbnail(Document document, Element view)
+    private byte[]? GenerateThumbnail(Document document, Autodesk.Revit.DB.Element view)
     {
         byte[]? imageBytes = null;
         string fullFileName = "";

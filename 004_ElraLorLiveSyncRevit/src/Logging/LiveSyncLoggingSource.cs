@@ -27,7 +27,7 @@ public class LiveSyncLoggingSource
         Logger.Level = LoggerLevel.WARNING;
     }
 
-    private void ConsoleHandler(string message, LoggerLevel level)
+    private void ConsoleHandler(LoggerLevel level, string message)
     {
         // Errors are caught so they are not thrown back into the engine's callback.
         try

@@ -1,0 +1,76 @@
+using System.Numerics;
+using Autodesk.Revit.DB;
+using ElraLor.Abstractions.Files;
+using ElraLor.Abstractions.Registry;
+using ElraLor.LiveSync.Revit.LiveSync;
+using ElraLor.LiveSync.Revit.Model;
+using Microsoft.Extensions.Logging;
+
+namespace ElraLor.LiveSync.Revit.Export;
+
+/// <summary>
+/// OptionsExporter.InsertionPoint values.
+/// </summary>
+public static class InsertionPointSelection
+{
+    public const int BasePoint = 0;
+    public const int Survey = 1;
+}
+
+/// <summary>
+/// Folders besides the model's own where render appearances keep their textures.
+/// </summary>
+public class AdditionalRenderAppearancePaths
+{
+}
+
+/// <summary>
+/// Finds the texture files that the document's materials name.
+/// </summary>
+public class TextureFileFinder
+{
+    public TextureFileFinder(Document document, ILogger<TextureFileFinder> logger, IRegistryProvider registryProvider, IFileProvider fileProvider, AdditionalRenderAppearancePaths additionalPaths)
+    {
+    }
+}
+
+public class LightExporter
+{
+}
+
+public class CameraExporter
+{
+    /// <summary>
+    /// The view's eye and direction; a view that isn't perspective gives an orthogonal camera.
+    /// </summary>
+    public Camera ExportCamera(View3D view, DocumentCoordinateSystem coordinateSystem)
+    {
+        var orientation = view.GetOrientation();
+        var position = ToVector(orientation.EyePosition);
+        var direction = ToVector(orientation.ForwardDirection);
+        var up = ToVector(orientation.UpDirection);
+        return view.IsPerspective
+            ? new PerspectiveCamera { Position = position, Direction = direction, Up = up, VerticalFieldOfViewDeg = 50 }
+            : new OrthogonalCamera { Position = position, Direction = direction, Up = up };
+    }
+
+    private static Vector3 ToVector(XYZ xyz) => new((float)xyz.X, (float)xyz.Y, (float)xyz.Z);
+}
+
+public class SunPositionExporter
+{
+    /// <summary>
+    /// The sun of the view's shadow settings at the document's site.
+    /// </summary>
+    public SunPosition ExportSun(View3D view, DocumentCoordinateSystem coordinateSystem)
+    {
+        var site = view.Document.SiteLocation;
+        return new DateTimeSunPosition
+        {
+            LocationName = site.PlaceName,
+            Latitude = site.Latitude,
+            Longitude = site.Longitude,
+            Time = view.SunAndShadowSettings.StartDateAndTime,
+        };
+    }
+}

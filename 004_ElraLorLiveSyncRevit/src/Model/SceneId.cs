@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.Numerics;
+
+namespace ElraLor.LiveSync.Revit.Model;
+
+/// <summary>
+/// Identifies a node among its siblings; a node's full identity is its ScenePath.
+/// </summary>
+public abstract record SceneId;
+
+/// <summary>
+/// Categories that the sync treats apart: interior details are skipped on request.
+/// </summary>
+public enum RelevantCategory
+{
+    InteriorDetail,
+    Light,
+}
+
+public record SceneMaterialId(int Id);
+
+/// <summary>
+/// A triangle mesh in the node's coordinates, drawn with one material.
+/// </summary>
+public class SceneContent
+{
+    public required SceneMaterialId Material { get; init; }
+    public required IReadOnlyList<Vector3> Positions { get; init; }
+    public required IReadOnlyList<int> Indices { get; init; }
+}
