@@ -9,6 +9,6 @@ public static class TempPath
     {
         // since Revit 2024 it returns a path for the version specific cache folder
         // so we need to get the real temp path
-        return Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User);
+        return Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User) ?? System.IO.Path.GetTempPath();
     }
 }

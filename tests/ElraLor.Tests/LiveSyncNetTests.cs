@@ -4,6 +4,7 @@ using Xunit;
 
 namespace ElraLor.Tests;
 
+[Collection("LiveSync apps")]
 public class LiveSyncNetTests
 {
     [Fact]

@@ -1,4 +1,3 @@
-using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using ElraLor.Abstractions.Processes;
@@ -8,57 +7,57 @@ namespace ElraLor.LiveSync.Revit.Dialogs;
 
 /// <summary>
 /// Edits the named options: the insertion point as a list, each bool as a check box. The options
-/// are loaded from the registry before the dialog shows and saved when it closes with OK.
+/// are loaded from the registry before the dialog shows and saved when it closes with OK. The
+/// form is made only when the dialog shows.
 /// </summary>
-public abstract class OptionsDialog<TOptions> : Form where TOptions : OptionsBase, new()
+public abstract class OptionsDialog<TOptions> where TOptions : OptionsBase, new()
 {
-    private readonly FlowLayoutPanel panel = new() { FlowDirection = FlowDirection.TopDown, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-    private readonly ComboBox insertionPoint = new() { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
-    private readonly Dictionary<CheckBox, PropertyInfo> checkBoxes = new();
+    private readonly string title;
+    private readonly string[] boolProperties;
     protected readonly IRegistryProvider registryProvider;
 
     protected OptionsDialog(string title, IRegistryProvider registryProvider, params string[] boolProperties)
     {
+        this.title = title;
         this.registryProvider = registryProvider;
-        Text = title;
-        AutoSize = true;
-        AutoSizeMode = AutoSizeMode.GrowAndShrink;
-        FormBorderStyle = FormBorderStyle.FixedDialog;
-        StartPosition = FormStartPosition.CenterScreen;
-        MaximizeBox = MinimizeBox = false;
-        Controls.Add(panel);
-        panel.Controls.Add(new Label { Text = "Insertion point", AutoSize = true });
-        insertionPoint.Items.AddRange(["Project base point", "Survey point"]);
-        panel.Controls.Add(insertionPoint);
-        foreach (var name in boolProperties)
-        {
-            var box = new CheckBox { Text = name, AutoSize = true };
-            checkBoxes.Add(box, typeof(TOptions).GetProperty(name)!);
-            panel.Controls.Add(box);
-        }
+        this.boolProperties = boolProperties;
     }
 
-    protected void AddControl(Control control) => panel.Controls.Add(control);
-
-    /// <summary>Null when the user cancels.</summary>
-    protected TOptions? ShowOptions()
+    /// <summary>Null when the user cancels; <paramref name="filePath"/> adds a file name box.</summary>
+    protected TOptions? ShowOptions(ref string? filePath)
     {
         var options = new TOptions();
         options.LoadFromRegistry(registryProvider);
-        insertionPoint.SelectedIndex = Math.Clamp(options.InsertionPoint, 0, 1);
-        foreach (var (box, property) in checkBoxes)
-            box.Checked = (bool)property.GetValue(options)!;
 
+        using var form = new Form { Text = title, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterScreen, MaximizeBox = false, MinimizeBox = false };
+        var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
+        form.Controls.Add(panel);
+        var file = new TextBox { Width = 400, Text = filePath ?? "" };
+        if (filePath != null)
+            panel.Controls.AddRange([new Label { Text = "File", AutoSize = true }, file]);
+        var insertionPoint = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
+        insertionPoint.Items.AddRange(["Project base point", "Survey point"]);
+        insertionPoint.SelectedIndex = Math.Clamp(options.InsertionPoint, 0, 1);
+        panel.Controls.AddRange([new Label { Text = "Insertion point", AutoSize = true }, insertionPoint]);
+        var checkBoxes = new Dictionary<CheckBox, PropertyInfo>();
+        foreach (var name in boolProperties)
+        {
+            var property = typeof(TOptions).GetProperty(name)!;
+            var box = new CheckBox { Text = name, AutoSize = true, Checked = (bool)property.GetValue(options)! };
+            checkBoxes.Add(box, property);
+            panel.Controls.Add(box);
+        }
         var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
         var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
         var buttons = new FlowLayoutPanel { AutoSize = true };
         buttons.Controls.AddRange([ok, cancel]);
         panel.Controls.Add(buttons);
-        AcceptButton = ok;
-        CancelButton = cancel;
-        if (ShowDialog() != DialogResult.OK)
+        form.AcceptButton = ok;
+        form.CancelButton = cancel;
+        if (form.ShowDialog() != DialogResult.OK)
             return null;
 
+        filePath = file.Text;
         options.InsertionPoint = insertionPoint.SelectedIndex;
         foreach (var (box, property) in checkBoxes)
             property.SetValue(options, box.Checked);
@@ -76,7 +75,8 @@ public class DialogOptionsLive : OptionsDialog<OptionsLive>
     /// <summary>True when the user saved the settings.</summary>
     public bool InitializeAndShow()
     {
-        var options = ShowOptions();
+        string? noFile = null;
+        var options = ShowOptions(ref noFile);
         options?.SaveToRegistry(registryProvider);
         return options != null;
     }
@@ -91,25 +91,19 @@ public class DialogOptionsLiveEx : DialogOptionsLive
 
 public class DialogExporter : OptionsDialog<OptionsExporter>
 {
-    private readonly TextBox filePath = new() { Width = 400 };
-
     public DialogExporter(IRegistryProvider registryProvider) : this(registryProvider, nameof(OptionsExporter.SkipInteriorDetails), nameof(OptionsExporter.CollectTextures)) { }
 
     protected DialogExporter(IRegistryProvider registryProvider, params string[] boolProperties)
-        : base("Lordero LiveSync - Export as COLLADA", registryProvider, boolProperties)
-    {
-        AddControl(new Label { Text = "File", AutoSize = true });
-        AddControl(filePath);
-    }
+        : base("Lordero LiveSync - Export as COLLADA", registryProvider, boolProperties) { }
 
     /// <summary>The options to export with, saved to the registry; null when the user cancels.</summary>
     public OptionsExporter? InitializeAndShow(string fileName, string? lastDir)
     {
-        filePath.Text = System.IO.Path.Combine(lastDir ?? "", fileName);
-        var options = ShowOptions();
+        string? filePath = System.IO.Path.Combine(lastDir ?? "", fileName);
+        var options = ShowOptions(ref filePath);
         if (options == null)
             return null;
-        options.FilePath = filePath.Text;
+        options.FilePath = filePath!;
         options.SaveToRegistry(registryProvider);
         return options;
     }
@@ -123,22 +117,19 @@ public class DialogExporterEx : DialogExporter
 }
 
 /// <summary>The product and its version, with a link to support.</summary>
-public abstract class AboutDialog : Form
+public abstract class AboutDialog(string product, LorderoVersionInformation version, EndPoints endPoints, IProcessProvider processProvider)
 {
-    protected AboutDialog(string product, LorderoVersionInformation version, EndPoints endPoints, IProcessProvider processProvider)
+    public void ShowDialog()
     {
-        Text = "About " + product;
-        AutoSize = true;
-        AutoSizeMode = AutoSizeMode.GrowAndShrink;
-        FormBorderStyle = FormBorderStyle.FixedDialog;
-        StartPosition = FormStartPosition.CenterScreen;
+        using var form = new Form { Text = "About " + product, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterScreen };
         var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(8) };
         var link = new LinkLabel { Text = endPoints.UrlPluginSupport, AutoSize = true };
         link.LinkClicked += (_, _) => processProvider.OpenUrl(endPoints.UrlPluginSupport);
         var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
         panel.Controls.AddRange([new Label { Text = $"{product} for Autodesk® Revit® v{version.AssemblyBuildVersion}", AutoSize = true }, link, ok]);
-        Controls.Add(panel);
-        AcceptButton = ok;
+        form.Controls.Add(panel);
+        form.AcceptButton = ok;
+        form.ShowDialog();
     }
 }
 
