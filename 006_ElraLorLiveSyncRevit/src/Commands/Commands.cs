@@ -75,13 +75,13 @@ public class CommandEmpty : IExternalCommandHandler
     public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements) => Result.Succeeded;
 }
 
-/// <summary>With Shift held, the export and settings dialogs show all options.</summary>
 public class CommandExport(ColladaExport colladaExport) : IExternalCommandHandler
 {
     public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements) =>
-        colladaExport.ExportAsCollada(commandData.Application.ActiveUIDocument?.Document, System.Windows.Forms.Control.ModifierKeys.HasFlag(System.Windows.Forms.Keys.Shift));
+        colladaExport.ExportAsCollada(commandData.Application.ActiveUIDocument?.Document, advanced: false);
 }
 
+/// <summary>With Shift held, the settings dialog shows all options.</summary>
 public class CommandSettings(IServiceProvider services) : IExternalCommandHandler
 {
     public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)

@@ -1,0 +1,58 @@
+/*
+ * Stand-in for the CAD host (see README): opens a model described in a small JSON file, since no
+ * real model file can be read here. Example:
+ * { "title": "Tower", "path": "Tower.rvt",
+ *   "materials": [ { "name": "Red", "color": [255, 0, 0] } ],
+ *   "elements": [ { "name": "Wall", "category": "Walls", "material": "Red", "points": [[0,0,0],[1,0,0],[0,0,1]], "facets": [[0,1,2]] } ],
+ *   "views": [ { "name": "{3D}", "perspective": true, "eye": [0,-10,2], "forward": [0,1,0], "up": [0,0,1] } ] }
+ * The path is taken relative to the JSON file; an empty path is an unsaved model. The first view
+ * is the active one.
+ */
+using System.IO;
+using System.Text.Json;
+
+namespace Autodesk.Revit.DB
+{
+	public static class ModelFile
+	{
+		public static Document Open(string jsonFile)
+		{
+			using var json = JsonDocument.Parse(File.ReadAllText(jsonFile));
+			var root = json.RootElement;
+			string Text(JsonElement e, string name) => e.TryGetProperty(name, out var v) ? v.GetString() ?? "" : "";
+			XYZ Point(JsonElement e) => new(e[0].GetDouble(), e[1].GetDouble(), e[2].GetDouble());
+			IEnumerable<JsonElement> List(string name) => root.TryGetProperty(name, out var v) ? v.EnumerateArray() : Enumerable.Empty<JsonElement>();
+
+			var path = Text(root, "path");
+			var document = new Document
+			{
+				Title = Text(root, "title"),
+				PathName = path == "" ? "" : Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(jsonFile))!, path)),
+			};
+			var materials = new Dictionary<string, Material>();
+			foreach (var m in List("materials"))
+			{
+				var c = m.GetProperty("color");
+				materials[Text(m, "name")] = document.Add(new Material { Name = Text(m, "name"), Color = new Color(c[0].GetByte(), c[1].GetByte(), c[2].GetByte()) });
+			}
+			foreach (var e in List("elements"))
+			{
+				var element = document.Add(new Element { Name = Text(e, "name"), Category = new Category { Name = Text(e, "category") } });
+				if (materials.TryGetValue(Text(e, "material"), out var material)) element.MaterialId = material.Id;
+				element.Points.AddRange(e.GetProperty("points").EnumerateArray().Select(Point));
+				element.Facets.AddRange(e.GetProperty("facets").EnumerateArray().Select(f => f.EnumerateArray().Select(i => i.GetInt32()).ToArray()));
+			}
+			foreach (var v in List("views"))
+			{
+				var view = document.Add(new View3D
+				{
+					Name = Text(v, "name"),
+					IsPerspective = !v.TryGetProperty("perspective", out var p) || p.GetBoolean(),
+					Orientation = new ViewOrientation3D(Point(v.GetProperty("eye")), Point(v.GetProperty("up")), Point(v.GetProperty("forward"))),
+				});
+				document.ActiveView ??= view;
+			}
+			return document;
+		}
+	}
+}
