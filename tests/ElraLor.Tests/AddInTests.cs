@@ -67,6 +67,9 @@ public class AddInTests(HostRun run) : IClassFixture<HostRun>
             host.Run<CommandStart>();
             Assert.Equal(LiveSyncState.Play, host.Shown.State.State);
             Assert.Contains(5.0, MeshPositions(name));
+            // The unchanged roof keeps its material.
+            using (var reader = Open(name, ActAppType.LORDERO))
+                Assert.Equal(3, reader.ElementIds.Count(id => reader.ReadElement(id).Type == Element.TypeMaterial));
 
             host.Run<CommandStop>();
             Assert.Equal(DynamicRevitUiState.Default, host.Shown.State);

@@ -46,6 +46,10 @@ public sealed class HostRun : IDisposable
         Wall = Document.Add(new Element { Name = "Wall", MaterialId = material.Id });
         Wall.Points.AddRange([new XYZ(0, 0, 0), new XYZ(1, 0, 0), new XYZ(0, 0, 1)]);
         Wall.Facets.Add([0, 1, 2]);
+        var blue = Document.Add(new Material { Name = "Blue", Color = new Color(0, 0, 255) });
+        var roof = Document.Add(new Element { Name = "Roof", MaterialId = blue.Id });
+        roof.Points.AddRange([new XYZ(0, 0, 1), new XYZ(1, 0, 1), new XYZ(0, 1, 1)]);
+        roof.Facets.Add([0, 1, 2]);
         View = Document.Add(new View3D { Name = "{3D}" });
         Ui.OpenAndActivateDocument(Document).ActiveView = View;
         return this;

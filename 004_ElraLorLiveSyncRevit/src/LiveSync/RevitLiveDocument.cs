@@ -19,6 +19,8 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 		private readonly ILoggerFactory loggerFactory;
 		private readonly ILogger<RevitLiveDocument> logger;
 		private readonly Dictionary<SceneId, SceneNode> cachedMeshes = new();
+		/// <summary>Kept with the meshes: a cached mesh's material is not exported again.</summary>
+		private readonly Dictionary<SceneMaterialId, MaterialData> cachedMaterials = new() { { MaterialExporter.DefaultMaterialId, MaterialExporter.DefaultMaterial } };
 		private bool paused;
 		private bool modelChanged;
 		private bool cameraChanged;
@@ -58,8 +60,7 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 
 		private void Export()
 		{
-			var materials = new Dictionary<SceneMaterialId, MaterialData> { { MaterialExporter.DefaultMaterialId, MaterialExporter.DefaultMaterial } };
-			var context = new ExportContext(loggerFactory.CreateLogger<ExportContext>(), Document, MaterialExporter, LightExporter, cachedMeshes, materials, CoordinateSystem);
+			var context = new ExportContext(loggerFactory.CreateLogger<ExportContext>(), Document, MaterialExporter, LightExporter, cachedMeshes, cachedMaterials, CoordinateSystem);
 			new CustomExporter(Document, context) { IncludeGeometricObjects = true }.Export(View);
 			var camera = CameraSyncEnabled ? CameraExporter.ExportCamera(View, CoordinateSystem) : null;
 			LiveSyncConnector.Send(context.GetScene(), context.CachedMaterials, SunPositionExporter.ExportSun(View, CoordinateSystem), camera);
