@@ -15,15 +15,11 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 	public class LiveSyncDocumentConnector : IDisposable
 	{
 		private readonly ILogger<LiveSyncDocumentConnector> logger;
-		private readonly IFileProvider fileProvider;
-		private readonly IActApp actApp;
 		private HashSet<ulong> sentIds = new();
 
 		public LiveSyncDocumentConnector(ILogger<LiveSyncDocumentConnector> logger, IFileProvider fileProvider, IActApp actApp)
 		{
 			this.logger = logger;
-			this.fileProvider = fileProvider;
-			this.actApp = actApp;
 		}
 
 		public DocumentWriter Document { get; init; } = null!;
@@ -85,10 +81,11 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 			var contents = EnableMaterialGrouping
 				? node.Content.GroupBy(c => c.Material).Select(Merge).ToList()
 				: node.Content;
+			var name = PathName(path);
 			for (int i = 0; i < contents.Count; i++)
 			{
 				var content = contents[i];
-				var element = Write(written, LiveSyncUtils.HashString($"{PathName(path)}/{i}"), Element.TypeMesh, PathName(path));
+				var element = Write(written, LiveSyncUtils.HashString($"{name}/{i}"), Element.TypeMesh, name);
 				element.SetValues("positions", content.Positions.Select(p => Vector3.Transform(p, transform)).SelectMany(p => new double[] { p.X, p.Y, p.Z }).ToArray());
 				element.SetValues("indices", content.Indices.Select(x => (double)x).ToArray());
 				element.SetText("material", MaterialElementId(content.Material).ToString());

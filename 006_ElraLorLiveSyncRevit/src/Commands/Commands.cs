@@ -93,7 +93,8 @@ public class CommandSettings(IServiceProvider services) : IExternalCommandHandle
     }
 }
 
-public class CommandAbout(DialogAbout dialog) : IExternalCommandHandler
+/// <summary>Shows an about box.</summary>
+public abstract class CommandAboutBase(AboutDialog dialog) : IExternalCommandHandler
 {
     public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
     {
@@ -102,14 +103,9 @@ public class CommandAbout(DialogAbout dialog) : IExternalCommandHandler
     }
 }
 
-public class CommandAboutLorderoView(DialogAboutLorderoView dialog) : IExternalCommandHandler
-{
-    public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
-    {
-        dialog.ShowDialog();
-        return Result.Succeeded;
-    }
-}
+public class CommandAbout(DialogAbout dialog) : CommandAboutBase(dialog);
+
+public class CommandAboutLorderoView(DialogAboutLorderoView dialog) : CommandAboutBase(dialog);
 
 /// <summary>DEBUG builds only: saves the generated constants beside the model.</summary>
 public class CommandGenerateAssetPropertyNameConstants(Export.Materials.AssetPropertyNameConstantsGenerator generator) : IExternalCommandHandler

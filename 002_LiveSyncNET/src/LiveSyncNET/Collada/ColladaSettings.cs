@@ -76,7 +76,8 @@ namespace LiveSyncNET.Collada
                 }
                 GC.KeepAlive(this);
                 return result;
-            }            set
+            }
+            set
             {
                 if (settings != null)
                     settings->Data.OutputFileName = value ?? "";
