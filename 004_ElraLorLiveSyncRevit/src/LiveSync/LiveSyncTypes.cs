@@ -35,7 +35,7 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 
 		private static bool IsLordero(ref ActAppInfo info) => info.Type == ActAppType.LORDERO;
 
-		private static ActAppInfo Newest(List<ActAppInfo> apps) => apps.OrderByDescending(x => x.Version).FirstOrDefault() ?? new ActAppInfo();
+		internal static ActAppInfo Newest(List<ActAppInfo> apps) => apps.OrderByDescending(x => x.Version).FirstOrDefault() ?? new ActAppInfo();
 	}
 
 	/// <summary>
@@ -54,8 +54,8 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 		{
 			if (ActApp.GetActiveApps(IsView).Count > 0)
 				return true;
-			var installed = ActApp.GetInstalledApps(IsView).OrderByDescending(x => x.Version).FirstOrDefault();
-			if (installed == null || string.IsNullOrEmpty(installed.Executable))
+			var installed = NativeActApp.Newest(ActApp.GetInstalledApps(IsView));
+			if (string.IsNullOrEmpty(installed.Executable))
 				return false;
 			processProvider.Start(installed.Executable, "");
 			return true;
