@@ -89,7 +89,8 @@ static string TypeName(uint type) =>
     type == LiveSyncNET.Element.TypeMesh ? "mesh" :
     type == LiveSyncNET.Element.TypeMaterial ? "material" :
     type == LiveSyncNET.Element.TypeCamera ? "camera" :
-    type == LiveSyncNET.Element.TypeEnvironment ? "sun" : type.ToString();
+    type == LiveSyncNET.Element.TypeEnvironment ? "sun" :
+    type == LiveSyncNET.Element.TypeLight ? "light" : type.ToString();
 
 /// <summary>
 /// Where the add-in would show a message or dialog, prints it; questions get the answer that

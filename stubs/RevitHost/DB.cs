@@ -49,6 +49,24 @@ namespace Autodesk.Revit.DB
 		public List<XYZ> Points { get; } = new();
 		public List<int[]> Facets { get; } = new();
 		public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
+		/// <summary>Where a light fixture sends its light from; its type element holds the LightType.</summary>
+		public XYZ? LightOrigin { get; set; }
+		public LightType? LightType { get; set; }
+	}
+
+	public class InitialColor
+	{
+		public InitialColor(double temperature) { Temperature = temperature; }
+		public double Temperature { get; }
+	}
+
+	public class LightType
+	{
+		public InitialColor InitialColor { get; init; } = new(6500);
+		public Color ColorFilter { get; init; } = new(255, 255, 255);
+		public InitialColor GetInitialColor() => InitialColor;
+		public Color GetColorFilter() => ColorFilter;
+		public static LightType? GetLightType(Document document, ElementId typeId) => document.GetElement(typeId)?.LightType;
 	}
 
 	public class Material : Element
@@ -161,6 +179,18 @@ namespace Autodesk.Revit.DB
 		public ElementId SymbolId { get; init; } = ElementId.InvalidElementId;
 	}
 
+	public class Transform
+	{
+		public XYZ Origin { get; init; } = new(0, 0, 0);
+	}
+
+	public class LightNode
+	{
+		public ElementId SymbolId { get; init; } = ElementId.InvalidElementId;
+		public Transform Transform { get; init; } = new();
+		public Transform GetTransform() => Transform;
+	}
+
 	public class MaterialNode
 	{
 		public ElementId MaterialId { get; init; } = ElementId.InvalidElementId;
@@ -194,9 +224,10 @@ namespace Autodesk.Revit.DB
 		void OnElementEnd(ElementId elementId);
 		void OnMaterial(MaterialNode node);
 		void OnPolymesh(PolymeshTopology node);
+		void OnLight(LightNode node);
 	}
 
-	/// <summary>Walks the non-view, non-material elements of the document that have geometry.</summary>
+	/// <summary>Walks the non-view, non-material elements of the document that have geometry or send light.</summary>
 	public class CustomExporter
 	{
 		private readonly Document document;
@@ -210,12 +241,17 @@ namespace Autodesk.Revit.DB
 		public void Export(View3D view)
 		{
 			if (!context.Start()) return;
-			foreach (var element in document.Elements.Where(e => e.Facets.Count > 0).ToList())
+			foreach (var element in document.Elements.Where(e => e.Facets.Count > 0 || e.LightOrigin != null).ToList())
 			{
 				if (context.IsCanceled()) break;
 				if (context.OnElementBegin(element.Id) == RenderNodeAction.Skip) continue;
-				context.OnMaterial(new MaterialNode { MaterialId = element.MaterialId });
-				context.OnPolymesh(new PolymeshTopology(element.Points, element.Facets.Select(f => new PolymeshFacet(f[0], f[1], f[2])).ToList()));
+				if (element.Facets.Count > 0)
+				{
+					context.OnMaterial(new MaterialNode { MaterialId = element.MaterialId });
+					context.OnPolymesh(new PolymeshTopology(element.Points, element.Facets.Select(f => new PolymeshFacet(f[0], f[1], f[2])).ToList()));
+				}
+				if (element.LightOrigin is { } origin)
+					context.OnLight(new LightNode { SymbolId = element.TypeId, Transform = new Transform { Origin = origin } });
 				context.OnElementEnd(element.Id);
 			}
 			context.Finish();

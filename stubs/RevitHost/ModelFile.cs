@@ -3,7 +3,8 @@
  * real model file can be read here. Example:
  * { "title": "Tower", "path": "Tower.rvt",
  *   "materials": [ { "name": "Red", "color": [255, 0, 0] } ],
- *   "elements": [ { "name": "Wall", "category": "Walls", "material": "Red", "points": [[0,0,0],[1,0,0],[0,0,1]], "facets": [[0,1,2]] } ],
+ *   "elements": [ { "name": "Wall", "category": "Walls", "material": "Red", "points": [[0,0,0],[1,0,0],[0,0,1]], "facets": [[0,1,2]] },
+ *                 { "name": "Lamp", "category": "Lighting Fixtures", "light": { "origin": [0,0,2], "temperature": 3000, "filter": [255,255,255] } } ],
  *   "views": [ { "name": "{3D}", "perspective": true, "eye": [0,-10,2], "forward": [0,1,0], "up": [0,0,1] } ] }
  * The path is taken relative to the JSON file; an empty path is an unsaved model. The first view
  * is the active one.
@@ -39,8 +40,18 @@ namespace Autodesk.Revit.DB
 			{
 				var element = document.Add(new Element { Name = Text(e, "name"), Category = new Category { Name = Text(e, "category") } });
 				if (materials.TryGetValue(Text(e, "material"), out var material)) element.MaterialId = material.Id;
-				element.Points.AddRange(e.GetProperty("points").EnumerateArray().Select(Point));
-				element.Facets.AddRange(e.GetProperty("facets").EnumerateArray().Select(f => f.EnumerateArray().Select(i => i.GetInt32()).ToArray()));
+				if (e.TryGetProperty("points", out var points))
+				{
+					element.Points.AddRange(points.EnumerateArray().Select(Point));
+					element.Facets.AddRange(e.GetProperty("facets").EnumerateArray().Select(f => f.EnumerateArray().Select(i => i.GetInt32()).ToArray()));
+				}
+				if (e.TryGetProperty("light", out var l))
+				{
+					var f = l.GetProperty("filter");
+					var lightType = new LightType { InitialColor = new InitialColor(l.GetProperty("temperature").GetDouble()), ColorFilter = new Color(f[0].GetByte(), f[1].GetByte(), f[2].GetByte()) };
+					element.TypeId = document.Add(new Element { Name = element.Name + " Type", LightType = lightType }).Id;
+					element.LightOrigin = Point(l.GetProperty("origin"));
+				}
 			}
 			foreach (var v in List("views"))
 			{

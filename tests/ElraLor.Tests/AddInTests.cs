@@ -162,7 +162,7 @@ public class AddInTests(HostRun run) : IClassFixture<HostRun>
     }
 
     [Fact]
-    public void ColladaExportWritesTheViewsMeshes()
+    public void ColladaExportWritesTheViewsMeshesAndLights()
     {
         var host = run.OpenModel();
         var file = Path.Combine(Path.GetTempPath(), $"export-{Guid.NewGuid()}.dae");
@@ -173,6 +173,9 @@ public class AddInTests(HostRun run) : IClassFixture<HostRun>
         var dae = File.ReadAllText(file);
         Assert.Contains("name=\"1/" + host.Wall.Id.IntegerValue + "\"", dae.Replace("BasePoint/", "1/"));
         Assert.Contains("<lambert>", dae);
+        // The lamp's light, at its origin, in its color filter's red.
+        Assert.Contains("<translate>2 3 4</translate>", dae);
+        Assert.Contains("<color>1 0 0</color>", dae);
         Assert.Equal(Path.GetDirectoryName(file), export.LastExportFolder);
         File.Delete(file);
 

@@ -50,6 +50,8 @@ public sealed class HostRun : IDisposable
         var roof = Document.Add(new Element { Name = "Roof", MaterialId = blue.Id });
         roof.Points.AddRange([new XYZ(0, 0, 1), new XYZ(1, 0, 1), new XYZ(0, 1, 1)]);
         roof.Facets.Add([0, 1, 2]);
+        var lampType = Document.Add(new Element { Name = "Lamp Type", LightType = new LightType { ColorFilter = new Color(255, 0, 0) } });
+        Document.Add(new Element { Name = "Lamp", TypeId = lampType.Id, LightOrigin = new XYZ(2, 3, 4) });
         View = Document.Add(new View3D { Name = "{3D}" });
         Ui.OpenAndActivateDocument(Document).ActiveView = View;
         return this;

@@ -9,7 +9,7 @@ namespace ElraLor.LiveSync.Revit.Export;
 
 /// <summary>
 /// Collects what the host's exporter walks into a scene: one child node per element, holding its
-/// meshes, and the materials that they use.
+/// meshes and light, and the materials that they use.
 /// </summary>
 public class ExportContext : IExportContext
 {
@@ -90,5 +90,11 @@ public class ExportContext : IExportContext
             Positions = node.GetPoints().Select(p => new Vector3((float)p.X, (float)p.Y, (float)p.Z)).ToList(),
             Indices = node.GetFacets().SelectMany(f => new[] { f.V1, f.V2, f.V3 }).ToList(),
         });
+    }
+
+    public void OnLight(LightNode node)
+    {
+        if (current != null)
+            current.Light = lightExporter.ExportLight(document, node);
     }
 }

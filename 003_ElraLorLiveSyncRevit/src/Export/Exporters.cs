@@ -36,6 +36,21 @@ public class TextureFileFinder
 
 public class LightExporter
 {
+    /// <summary>
+    /// A point light at the node's origin, in the color of its type's initial color temperature
+    /// tinted by its color filter; null where the node's type holds no light.
+    /// </summary>
+    public SceneLight? ExportLight(Document document, LightNode node)
+    {
+        if (LightType.GetLightType(document, node.SymbolId) is not { } lightType)
+            return null;
+        var origin = node.GetTransform().Origin;
+        return new SceneLight
+        {
+            Position = new Vector3((float)origin.X, (float)origin.Y, (float)origin.Z),
+            Color = ColorTools.ConvertColorTemperatureToRgb(lightType.GetInitialColor().Temperature) * lightType.GetColorFilter().ToVector(),
+        };
+    }
 }
 
 public class CameraExporter

@@ -8,8 +8,8 @@ using Microsoft.Extensions.Logging;
 namespace ElraLor.LiveSync.Revit.LiveSync
 {
 	/// <summary>
-	/// Writes a scene into a LiveSync document: one element per material, per mesh (positions in
-	/// world coordinates), for the camera and for the sun. Ids come from names and scene paths, so a
+	/// Writes a scene into a LiveSync document: one element per material, per mesh and per light
+	/// (positions in world coordinates), for the camera and for the sun. Ids come from names and scene paths, so a
 	/// later Send rewrites the same elements and deletes those the scene no longer holds.
 	/// </summary>
 	public class LiveSyncDocumentConnector : IDisposable
@@ -89,6 +89,13 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 				element.SetValues("positions", content.Positions.Select(p => Vector3.Transform(p, transform)).SelectMany(p => new double[] { p.X, p.Y, p.Z }).ToArray());
 				element.SetValues("indices", content.Indices.Select(x => (double)x).ToArray());
 				element.SetText("material", MaterialElementId(content.Material).ToString());
+			}
+			if (node.Light is { } light)
+			{
+				var element = Write(written, LiveSyncUtils.HashString($"{name}/light"), Element.TypeLight, name);
+				var position = Vector3.Transform(light.Position, transform);
+				element.SetValues("color", light.Color.X, light.Color.Y, light.Color.Z);
+				element.SetValues("position", position.X, position.Y, position.Z);
 			}
 
 			foreach (var (id, child) in node.Children)

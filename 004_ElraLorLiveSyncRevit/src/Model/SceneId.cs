@@ -14,7 +14,6 @@ public abstract record SceneId;
 public enum RelevantCategory
 {
     InteriorDetail,
-    Light,
 }
 
 public record SceneMaterialId(int Id);
@@ -27,4 +26,13 @@ public class SceneContent
     public required SceneMaterialId Material { get; init; }
     public required IReadOnlyList<Vector3> Positions { get; init; }
     public required IReadOnlyList<int> Indices { get; init; }
+}
+
+/// <summary>
+/// A point light in the node's coordinates; its color is in the 0-1 range.
+/// </summary>
+public class SceneLight
+{
+    public required Vector3 Position { get; init; }
+    public required Vector3 Color { get; init; }
 }

@@ -15,6 +15,7 @@ public class SceneNode
     public RelevantCategory? Category { get; init; }
     public Dictionary<SceneId, SceneNode> Children { get; } = new();
     public List<SceneContent> Content { get; } = new();
+    public SceneLight? Light { get; set; }
 
     private ImmutableHashSet<int>? decalIds;
     /// <summary>
@@ -57,6 +58,7 @@ public class SceneNode
             Id = Id,
             Transform = Transform,
             Category = Category,
+            Light = Light,
         };
 
         // Content items are shared with the original, not cloned.
