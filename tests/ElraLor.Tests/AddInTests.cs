@@ -90,7 +90,7 @@ public class AddInTests(HostRun run) : IClassFixture<HostRun>
     }
 
     [Fact]
-    public void LorderoViewStartsWithCameraSyncThatTheCommandTurnsOff()
+    public void LorderoViewStartsWithCameraSyncThatTheCommandTurnsOffAndStopsWhenTheViewerAsks()
     {
         ulong view = RegisterViewer(ActAppType.LORDERO_VIEW, new Version(1, 0));
         try
@@ -106,6 +106,11 @@ public class AddInTests(HostRun run) : IClassFixture<HostRun>
 
             // A document that starts another link type while one runs is refused.
             Assert.Throws<InvalidOperationException>(() => host.Run<CommandStart>());
+
+            // The viewer asks to close the link: it stops on the next idle.
+            NotificationListener.NotifyListeners((ulong)Notification.CloseRequested, 0);
+            host.Controlled.Idle(host.Ui);
+            Assert.Equal(DynamicRevitUiState.Default, host.Shown.State);
         }
         finally
         {

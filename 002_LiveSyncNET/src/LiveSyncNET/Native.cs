@@ -214,6 +214,14 @@ namespace LiveSyncNET
 
 	public sealed partial class NotificationListenerCallback
 	{
+		/// <summary>Hands every notification sent to this process to the callback until Dispose.</summary>
+		public NotificationListenerCallback(ListenerDelegate callback) : this()
+		{
+			listener_helper = new NotificationListenerCallbackHelper(callback);
+			listener_guid = Guid.NewGuid();
+			LiveSync.ActApp.Listeners[listener_guid] = (id, data, text) => callback((Notification)id, data, text);
+		}
+
 		private void ReleaseListenerHandles()
 		{
 			LiveSync.ActApp.Listeners.Remove(listener_guid);

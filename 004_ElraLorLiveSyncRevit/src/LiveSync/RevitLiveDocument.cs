@@ -51,11 +51,17 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 		public required View3D View { get; set; }
 		/// <summary>Set when the viewer asks to close the link; the manager stops it on idle.</summary>
 		public bool IsCloseRequested { get; set; }
+		private LiveSyncNET.NotificationListenerCallback? closeListener;
 
 		public void Initialize(string modelName)
 		{
 			logger.LogInformation("LiveSync {Name} of {Model}, view {View}", Name, modelName, View.Name);
 			Export();
+			closeListener = new((id, data, text) =>
+			{
+				IsCloseRequested |= id == LiveSyncNET.Notification.CloseRequested;
+				return 0;
+			});
 		}
 
 		private void Export()
@@ -76,6 +82,7 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 
 		public void Stop()
 		{
+			closeListener?.Dispose();
 			LiveSyncConnector.Dispose();
 			LiveSyncConnector.Document.Dispose();
 		}
