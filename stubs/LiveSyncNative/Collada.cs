@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native LiveSync layer (see README): the COLLADA exporter. It writes the meshes,
- * materials, lights and cameras of a document as a COLLADA 1.4 .dae (XML) file.
+ * materials (with their textures), lights and cameras of a document as a COLLADA 1.4 .dae (XML) file.
  */
 using System.Globalization;
 using System.Xml.Linq;
@@ -22,6 +22,30 @@ namespace LiveSync.Collada
 		private static string Join(IEnumerable<double> values) => string.Join(" ", values.Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
 		private static double[] Get(ElementData e, string key, params double[] fallback) => e.Values.TryGetValue(key, out var v) ? v : fallback;
 
+		private static XElement Source(string id, double[] values, params string[] names) =>
+			new(ns + "source", new XAttribute("id", id),
+				new XElement(ns + "float_array", new XAttribute("id", id + "-array"), new XAttribute("count", values.Length), Join(values)),
+				new XElement(ns + "technique_common", new XElement(ns + "accessor", new XAttribute("source", $"#{id}-array"), new XAttribute("count", values.Length / names.Length), new XAttribute("stride", names.Length),
+					names.Select(name => new XElement(ns + "param", new XAttribute("name", name), new XAttribute("type", "float"))))));
+
+		/// <summary>
+		/// Embedded textures go into the file as base64 data; collected ones are copied beside it and
+		/// named by file name; others are named where they are.
+		/// </summary>
+		private static string ImageUri(Settings settings, string texture)
+		{
+			if (settings.EmbedTextures)
+				return "data:image/" + Path.GetExtension(texture).TrimStart('.').ToLowerInvariant() + ";base64," + Convert.ToBase64String(File.ReadAllBytes(texture));
+			if (!settings.CollectTextures)
+				return new Uri(Path.GetFullPath(texture)).AbsoluteUri;
+			var folder = Path.GetDirectoryName(Path.GetFullPath(settings.OutputFileName));
+			Directory.CreateDirectory(folder);
+			var copy = Path.Combine(folder, Path.GetFileName(texture));
+			if (copy != Path.GetFullPath(texture))
+				File.Copy(texture, copy, true);
+			return Uri.EscapeDataString(Path.GetFileName(texture));
+		}
+
 		public static bool Save(Settings settings, DocumentData document)
 		{
 			if (string.IsNullOrEmpty(settings.OutputFileName) || document == null) return false;
@@ -33,11 +57,20 @@ namespace LiveSync.Collada
 
 			var effects = new XElement(ns + "library_effects");
 			var libMaterials = new XElement(ns + "library_materials");
+			var images = new XElement(ns + "library_images");
 			foreach (var m in materials)
 			{
-				effects.Add(new XElement(ns + "effect", new XAttribute("id", $"effect{m.Id}"),
-					new XElement(ns + "profile_COMMON", new XElement(ns + "technique", new XAttribute("sid", "common"),
-						new XElement(ns + "lambert", new XElement(ns + "diffuse", new XElement(ns + "color", Join(Get(m, "color", 0.8, 0.8, 0.8, 1)))))))));
+				var profile = new XElement(ns + "profile_COMMON");
+				var diffuse = new XElement(ns + "diffuse", new XElement(ns + "color", Join(Get(m, "color", 0.8, 0.8, 0.8, 1))));
+				if (m.Texts.TryGetValue("texture", out var texture) && File.Exists(texture))
+				{
+					images.Add(new XElement(ns + "image", new XAttribute("id", $"image{m.Id}"), new XElement(ns + "init_from", ImageUri(settings, texture))));
+					profile.Add(new XElement(ns + "newparam", new XAttribute("sid", "surface"), new XElement(ns + "surface", new XAttribute("type", "2D"), new XElement(ns + "init_from", $"image{m.Id}"))),
+						new XElement(ns + "newparam", new XAttribute("sid", "sampler"), new XElement(ns + "sampler2D", new XElement(ns + "source", "surface"))));
+					diffuse = new XElement(ns + "diffuse", new XElement(ns + "texture", new XAttribute("texture", "sampler"), new XAttribute("texcoord", "UV")));
+				}
+				profile.Add(new XElement(ns + "technique", new XAttribute("sid", "common"), new XElement(ns + "lambert", diffuse)));
+				effects.Add(new XElement(ns + "effect", new XAttribute("id", $"effect{m.Id}"), profile));
 				libMaterials.Add(new XElement(ns + "material", new XAttribute("id", $"material{m.Id}"), new XAttribute("name", m.Name),
 					new XElement(ns + "instance_effect", new XAttribute("url", $"#effect{m.Id}"))));
 			}
@@ -48,24 +81,26 @@ namespace LiveSync.Collada
 			{
 				var positions = Get(mesh, "positions");
 				var indices = Get(mesh, "indices");
+				var uvs = Get(mesh, "uvs");
 				string id = $"mesh{mesh.Id}";
-				geometries.Add(new XElement(ns + "geometry", new XAttribute("id", id), new XAttribute("name", mesh.Name),
-					new XElement(ns + "mesh",
-						new XElement(ns + "source", new XAttribute("id", id + "-positions"),
-							new XElement(ns + "float_array", new XAttribute("id", id + "-array"), new XAttribute("count", positions.Length), Join(positions)),
-							new XElement(ns + "technique_common", new XElement(ns + "accessor", new XAttribute("source", $"#{id}-array"), new XAttribute("count", positions.Length / 3), new XAttribute("stride", 3),
-								new XElement(ns + "param", new XAttribute("name", "X"), new XAttribute("type", "float")),
-								new XElement(ns + "param", new XAttribute("name", "Y"), new XAttribute("type", "float")),
-								new XElement(ns + "param", new XAttribute("name", "Z"), new XAttribute("type", "float"))))),
-						new XElement(ns + "vertices", new XAttribute("id", id + "-vertices"),
-							new XElement(ns + "input", new XAttribute("semantic", "POSITION"), new XAttribute("source", $"#{id}-positions"))),
-						new XElement(ns + "triangles", new XAttribute("count", indices.Length / 3), new XAttribute("material", "m"),
-							new XElement(ns + "input", new XAttribute("semantic", "VERTEX"), new XAttribute("source", $"#{id}-vertices"), new XAttribute("offset", 0)),
-							new XElement(ns + "p", Join(indices))))));
+				var triangles = new XElement(ns + "triangles", new XAttribute("count", indices.Length / 3), new XAttribute("material", "m"),
+					new XElement(ns + "input", new XAttribute("semantic", "VERTEX"), new XAttribute("source", $"#{id}-vertices"), new XAttribute("offset", 0)));
+				var geometry = new XElement(ns + "mesh", Source(id + "-positions", positions, "X", "Y", "Z"));
+				if (uvs.Length > 0)
+				{
+					geometry.Add(Source(id + "-uvs", uvs, "S", "T"));
+					triangles.Add(new XElement(ns + "input", new XAttribute("semantic", "TEXCOORD"), new XAttribute("source", $"#{id}-uvs"), new XAttribute("offset", 0), new XAttribute("set", 0)));
+				}
+				triangles.Add(new XElement(ns + "p", Join(indices)));
+				geometry.Add(new XElement(ns + "vertices", new XAttribute("id", id + "-vertices"),
+						new XElement(ns + "input", new XAttribute("semantic", "POSITION"), new XAttribute("source", $"#{id}-positions"))),
+					triangles);
+				geometries.Add(new XElement(ns + "geometry", new XAttribute("id", id), new XAttribute("name", mesh.Name), geometry));
 				var instance = new XElement(ns + "instance_geometry", new XAttribute("url", "#" + id));
 				if (mesh.Texts.TryGetValue("material", out var material) && materials.Any(m => m.Id.ToString() == material))
 					instance.Add(new XElement(ns + "bind_material", new XElement(ns + "technique_common",
-						new XElement(ns + "instance_material", new XAttribute("symbol", "m"), new XAttribute("target", $"#material{material}")))));
+						new XElement(ns + "instance_material", new XAttribute("symbol", "m"), new XAttribute("target", $"#material{material}"),
+						new XElement(ns + "bind_vertex_input", new XAttribute("semantic", "UV"), new XAttribute("input_semantic", "TEXCOORD"), new XAttribute("input_set", 0))))));
 				var node = new XElement(ns + "node", new XAttribute("id", $"node{mesh.Id}"), new XAttribute("name", mesh.Name));
 				if (mesh.Values.TryGetValue("transform", out var matrix)) node.Add(new XElement(ns + "matrix", Join(matrix)));
 				node.Add(instance);
@@ -97,7 +132,7 @@ namespace LiveSync.Collada
 				new XElement(ns + "contributor", new XElement(ns + "authoring_tool", settings.PluginName)),
 				new XElement(ns + "created", DateTime.UtcNow.ToString("s")),
 				new XElement(ns + "up_axis", "Z_UP"));
-			var root = new XElement(ns + "COLLADA", new XAttribute("version", "1.4.1"), asset, libCameras, libLights, effects, libMaterials, geometries,
+			var root = new XElement(ns + "COLLADA", new XAttribute("version", "1.4.1"), asset, libCameras, libLights, images, effects, libMaterials, geometries,
 				new XElement(ns + "library_visual_scenes", scene),
 				new XElement(ns + "scene", new XElement(ns + "instance_visual_scene", new XAttribute("url", "#scene"))));
 			if (settings.Extras.Count > 0)

@@ -29,6 +29,13 @@ namespace Autodesk.Revit.DB
 		public double Z { get; }
 	}
 
+	public class UV
+	{
+		public UV(double u, double v) { U = u; V = v; }
+		public double U { get; }
+		public double V { get; }
+	}
+
 	public struct Color
 	{
 		public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
@@ -48,6 +55,8 @@ namespace Autodesk.Revit.DB
 		/// <summary>Triangles of the element's geometry: points and, per facet, three point indices.</summary>
 		public List<XYZ> Points { get; } = new();
 		public List<int[]> Facets { get; } = new();
+		/// <summary>Texture coordinates, one per point, where the geometry has them.</summary>
+		public List<UV> UVs { get; } = new();
 		public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
 		/// <summary>Where a light fixture sends its light from; its type element holds the LightType.</summary>
 		public XYZ? LightOrigin { get; set; }
@@ -73,6 +82,34 @@ namespace Autodesk.Revit.DB
 	{
 		public Color Color { get; set; } = new(128, 128, 128);
 		public int Transparency { get; set; }
+		public ElementId AppearanceAssetId { get; set; } = ElementId.InvalidElementId;
+	}
+
+	/// <summary>A named property of a render appearance; it may lead on to one connected asset (a bitmap, say).</summary>
+	public class AssetProperty
+	{
+		public string Name { get; init; } = "";
+		public Asset? ConnectedAsset { get; init; }
+		public Asset? GetSingleConnectedAsset() => ConnectedAsset;
+	}
+
+	public class AssetPropertyString : AssetProperty
+	{
+		public string Value { get; init; } = "";
+	}
+
+	public class Asset : AssetProperty
+	{
+		public List<AssetProperty> Properties { get; } = new();
+		public int Size => Properties.Count;
+		public AssetProperty this[int index] => Properties[index];
+		public AssetProperty? FindByName(string name) => Properties.FirstOrDefault(p => p.Name == name);
+	}
+
+	public class AppearanceAssetElement : Element
+	{
+		public Asset RenderingAsset { get; init; } = new();
+		public Asset GetRenderingAsset() => RenderingAsset;
 	}
 
 	public class View : Element
@@ -208,7 +245,10 @@ namespace Autodesk.Revit.DB
 	{
 		private readonly IList<XYZ> points;
 		private readonly IList<PolymeshFacet> facets;
-		public PolymeshTopology(IList<XYZ> points, IList<PolymeshFacet> facets) { this.points = points; this.facets = facets; }
+		private readonly IList<UV> uvs;
+		public PolymeshTopology(IList<XYZ> points, IList<PolymeshFacet> facets, IList<UV> uvs) { this.points = points; this.facets = facets; this.uvs = uvs; }
+		public int NumberOfUVs => uvs.Count;
+		public IList<UV> GetUVs() => uvs;
 		public IList<XYZ> GetPoints() => points;
 		public IList<PolymeshFacet> GetFacets() => facets;
 	}
@@ -248,7 +288,7 @@ namespace Autodesk.Revit.DB
 				if (element.Facets.Count > 0)
 				{
 					context.OnMaterial(new MaterialNode { MaterialId = element.MaterialId });
-					context.OnPolymesh(new PolymeshTopology(element.Points, element.Facets.Select(f => new PolymeshFacet(f[0], f[1], f[2])).ToList()));
+					context.OnPolymesh(new PolymeshTopology(element.Points, element.Facets.Select(f => new PolymeshFacet(f[0], f[1], f[2])).ToList(), element.UVs));
 				}
 				if (element.LightOrigin is { } origin)
 					context.OnLight(new LightNode { SymbolId = element.TypeId, Transform = new Transform { Origin = origin } });

@@ -2,12 +2,12 @@
  * Stand-in for the CAD host (see README): opens a model described in a small JSON file, since no
  * real model file can be read here. Example:
  * { "title": "Tower", "path": "Tower.rvt",
- *   "materials": [ { "name": "Red", "color": [255, 0, 0] } ],
- *   "elements": [ { "name": "Wall", "category": "Walls", "material": "Red", "points": [[0,0,0],[1,0,0],[0,0,1]], "facets": [[0,1,2]] },
+ *   "materials": [ { "name": "Red", "color": [255, 0, 0] }, { "name": "Brick", "color": [150, 80, 60], "texture": "brick.png" } ],
+ *   "elements": [ { "name": "Wall", "category": "Walls", "material": "Red", "points": [[0,0,0],[1,0,0],[0,0,1]], "facets": [[0,1,2]], "uvs": [[0,0],[1,0],[0,1]] },
  *                 { "name": "Lamp", "category": "Lighting Fixtures", "light": { "origin": [0,0,2], "temperature": 3000, "filter": [255,255,255] } } ],
  *   "views": [ { "name": "{3D}", "perspective": true, "eye": [0,-10,2], "forward": [0,1,0], "up": [0,0,1] } ] }
  * The path is taken relative to the JSON file; an empty path is an unsaved model. The first view
- * is the active one.
+ * is the active one. A material's texture becomes the diffuse bitmap of its render appearance.
  */
 using System.IO;
 using System.Text.Json;
@@ -34,7 +34,13 @@ namespace Autodesk.Revit.DB
 			foreach (var m in List("materials"))
 			{
 				var c = m.GetProperty("color");
-				materials[Text(m, "name")] = document.Add(new Material { Name = Text(m, "name"), Color = new Color(c[0].GetByte(), c[1].GetByte(), c[2].GetByte()) });
+				var material = materials[Text(m, "name")] = document.Add(new Material { Name = Text(m, "name"), Color = new Color(c[0].GetByte(), c[1].GetByte(), c[2].GetByte()) });
+				if (m.TryGetProperty("texture", out var texture))
+				{
+					var bitmap = new Asset { Properties = { new AssetPropertyString { Name = "unifiedbitmap_Bitmap", Value = texture.GetString() ?? "" } } };
+					var appearance = new AppearanceAssetElement { Name = material.Name, RenderingAsset = { Properties = { new AssetProperty { Name = "generic_diffuse", ConnectedAsset = bitmap } } } };
+					material.AppearanceAssetId = document.Add(appearance).Id;
+				}
 			}
 			foreach (var e in List("elements"))
 			{
@@ -44,6 +50,8 @@ namespace Autodesk.Revit.DB
 				{
 					element.Points.AddRange(points.EnumerateArray().Select(Point));
 					element.Facets.AddRange(e.GetProperty("facets").EnumerateArray().Select(f => f.EnumerateArray().Select(i => i.GetInt32()).ToArray()));
+					if (e.TryGetProperty("uvs", out var uvs))
+						element.UVs.AddRange(uvs.EnumerateArray().Select(uv => new UV(uv[0].GetDouble(), uv[1].GetDouble())));
 				}
 				if (e.TryGetProperty("light", out var l))
 				{

@@ -167,10 +167,10 @@ public class AddInTests(HostRun run) : IClassFixture<HostRun>
     }
 
     [Fact]
-    public void ColladaExportWritesTheViewsMeshesAndLights()
+    public void ColladaExportWritesTheViewsMeshesLightsAndTextures()
     {
         var host = run.OpenModel();
-        var file = Path.Combine(Path.GetTempPath(), $"export-{Guid.NewGuid()}.dae");
+        var file = Path.Combine(Path.GetTempPath(), $"export-{Guid.NewGuid()}", "export.dae");
         host.Shown.ExportOptions = new OptionsExporter { FilePath = file };
         var export = host.App.ServiceProvider.GetRequiredService<ColladaExport>();
 
@@ -181,8 +181,13 @@ public class AddInTests(HostRun run) : IClassFixture<HostRun>
         // The lamp's light, at its origin, in its color filter's red.
         Assert.Contains("<translate>2 3 4</translate>", dae);
         Assert.Contains("<color>1 0 0</color>", dae);
+        // The wall's texture, found beside the model, is collected beside the export.
+        var texture = Path.GetFileName(Path.ChangeExtension(host.Document.PathName, ".png"));
+        Assert.Contains($"<init_from>{texture}</init_from>", dae);
+        Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(file)!, texture)));
+        Assert.Contains("TEXCOORD", dae);
         Assert.Equal(Path.GetDirectoryName(file), export.LastExportFolder);
-        File.Delete(file);
+        Directory.Delete(Path.GetDirectoryName(file)!, true);
 
         host.Document.ActiveView = null;
         Assert.Equal(Result.Cancelled, export.ExportAsCollada(host.Document, advanced: false));

@@ -11,7 +11,7 @@ namespace ElraLor.Tests;
 
 /// <summary>
 /// The host's part for the tests: starts the add-in once on the host stand-in (its log file is
-/// named by the second it starts in), opens saved models with a 3D view, a material and a wall,
+/// named by the second it starts in), opens saved models with a 3D view, materials, a textured wall, a roof and a lamp,
 /// and records what the add-in would show.
 /// </summary>
 public sealed class HostRun : IDisposable
@@ -46,6 +46,11 @@ public sealed class HostRun : IDisposable
         Wall = Document.Add(new Element { Name = "Wall", MaterialId = material.Id });
         Wall.Points.AddRange([new XYZ(0, 0, 0), new XYZ(1, 0, 0), new XYZ(0, 0, 1)]);
         Wall.Facets.Add([0, 1, 2]);
+        Wall.UVs.AddRange([new UV(0, 0), new UV(1, 0), new UV(0, 1)]);
+        // The wall's texture lies beside the model, though its appearance names another folder.
+        File.WriteAllBytes(Path.ChangeExtension(Document.PathName, ".png"), [137, 80, 78, 71]);
+        var bitmap = new Asset { Properties = { new AssetPropertyString { Name = "unifiedbitmap_Bitmap", Value = "/textures/" + Path.GetFileName(Path.ChangeExtension(Document.PathName, ".png")) } } };
+        material.AppearanceAssetId = Document.Add(new AppearanceAssetElement { RenderingAsset = { Properties = { new AssetProperty { Name = "generic_diffuse", ConnectedAsset = bitmap } } } }).Id;
         var blue = Document.Add(new Material { Name = "Blue", Color = new Color(0, 0, 255) });
         var roof = Document.Add(new Element { Name = "Roof", MaterialId = blue.Id });
         roof.Points.AddRange([new XYZ(0, 0, 1), new XYZ(1, 0, 1), new XYZ(0, 1, 1)]);

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Numerics;
 using Autodesk.Revit.DB;
 using ElraLor.Abstractions.Files;
@@ -29,8 +30,34 @@ public class AdditionalRenderAppearancePaths
 /// </summary>
 public class TextureFileFinder
 {
+    private readonly Document document;
+    private readonly ILogger<TextureFileFinder> logger;
+    private readonly IFileProvider fileProvider;
+
     public TextureFileFinder(Document document, ILogger<TextureFileFinder> logger, IRegistryProvider registryProvider, IFileProvider fileProvider, AdditionalRenderAppearancePaths additionalPaths)
     {
+        this.document = document;
+        this.logger = logger;
+        this.fileProvider = fileProvider;
+    }
+
+    /// <summary>
+    /// The file of the bitmap that the material's render appearance connects to its diffuse color:
+    /// the path as named, else that path or its file name in the model's folder; null where the
+    /// appearance names none or no file is found.
+    /// </summary>
+    public string? FindDiffuseTexture(Material material)
+    {
+        if (document.GetElement(material.AppearanceAssetId) is not AppearanceAssetElement appearance
+            || appearance.GetRenderingAsset().FindByName("generic_diffuse")?.GetSingleConnectedAsset()?.FindByName("unifiedbitmap_Bitmap") is not AssetPropertyString { Value: { Length: > 0 } path })
+            return null;
+
+        var folder = Path.GetDirectoryName(document.PathName) ?? "";
+        var found = new[] { path, Path.Combine(folder, path), Path.Combine(folder, Path.GetFileName(path)) }
+            .FirstOrDefault(candidate => fileProvider.GetFileInfo(candidate).Exists);
+        if (found == null)
+            logger.LogWarning("texture {Path} of material {Material} not found", path, material.Name);
+        return found == null ? null : Path.GetFullPath(found);
     }
 }
 

@@ -35,6 +35,8 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 			{
 				var element = Write(written, MaterialElementId(id), Element.TypeMaterial, material.Name);
 				element.SetValues("color", material.Color.X, material.Color.Y, material.Color.Z, material.Opacity);
+				if (material.TexturePath != null)
+					element.SetText("texture", material.TexturePath);
 			}
 
 			WriteNode(written, scene, new ScenePath(scene.Id, null), Matrix4x4.Identity);
@@ -88,6 +90,8 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 				var element = Write(written, LiveSyncUtils.HashString($"{name}/{i}"), Element.TypeMesh, name);
 				element.SetValues("positions", content.Positions.Select(p => Vector3.Transform(p, transform)).SelectMany(p => new double[] { p.X, p.Y, p.Z }).ToArray());
 				element.SetValues("indices", content.Indices.Select(x => (double)x).ToArray());
+				if (content.UVs.Count > 0)
+					element.SetValues("uvs", content.UVs.SelectMany(uv => new double[] { uv.X, uv.Y }).ToArray());
 				element.SetText("material", MaterialElementId(content.Material).ToString());
 			}
 			if (node.Light is { } light)
@@ -117,7 +121,9 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 				indices.AddRange(content.Indices.Select(x => x + positions.Count));
 				positions.AddRange(content.Positions);
 			}
-			return new SceneContent { Material = group.Key, Positions = positions, Indices = indices };
+			// UVs stay only where every merged mesh has them.
+			var uvs = group.All(c => c.UVs.Count == c.Positions.Count) ? group.SelectMany(c => c.UVs).ToList() : [];
+			return new SceneContent { Material = group.Key, Positions = positions, Indices = indices, UVs = uvs };
 		}
 
 		private static ulong MaterialElementId(SceneMaterialId id) => LiveSyncUtils.HashString($"material/{id.Id}");

@@ -26,6 +26,8 @@ public class SceneContent
     public required SceneMaterialId Material { get; init; }
     public required IReadOnlyList<Vector3> Positions { get; init; }
     public required IReadOnlyList<int> Indices { get; init; }
+    /// <summary>One per position, or none.</summary>
+    public IReadOnlyList<Vector2> UVs { get; init; } = [];
 }
 
 /// <summary>

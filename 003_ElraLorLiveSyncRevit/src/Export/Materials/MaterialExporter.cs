@@ -11,6 +11,8 @@ public class MaterialData
     /// <summary>Diffuse color, channels 0-1.</summary>
     public required Vector3 Color { get; init; }
     public float Opacity { get; init; } = 1;
+    /// <summary>The diffuse bitmap's file, where the material has one and it is found.</summary>
+    public string? TexturePath { get; init; }
 }
 
 /// <summary>
@@ -41,6 +43,7 @@ public class MaterialExporter
             Name = material.Name,
             Color = material.Color.ToVector(),
             Opacity = 1 - material.Transparency / 100f,
+            TexturePath = textureFileFinder.FindDiffuseTexture(material),
         });
     }
 }
