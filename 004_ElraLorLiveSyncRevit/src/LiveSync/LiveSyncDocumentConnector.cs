@@ -9,8 +9,9 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 {
 	/// <summary>
 	/// Writes a scene into a LiveSync document: one element per material, per mesh and per light
-	/// (positions in world coordinates), for the camera and for the sun. Ids come from names and scene paths, so a
-	/// later Send rewrites the same elements and deletes those the scene no longer holds.
+	/// (positions in world coordinates), for the camera and for the sun. Ids come from names and
+	/// scene paths, so a later Send rewrites the same elements and deletes those the scene no longer
+	/// holds.
 	/// </summary>
 	public class LiveSyncDocumentConnector : IDisposable
 	{
