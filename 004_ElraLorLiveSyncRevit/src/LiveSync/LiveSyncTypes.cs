@@ -6,8 +6,6 @@ using LiveSyncNET;
 
 namespace ElraLor.LiveSync.Revit.LiveSync
 {
-	public enum LiveSyncConnectionType { LorderoPro, LorderoView }
-
 	public enum LiveSyncState { Stop, Play, Pause, PlayLorderoView, PauseLorderoView }
 
 	/// <summary>Where the live document's origin lies in the model.</summary>

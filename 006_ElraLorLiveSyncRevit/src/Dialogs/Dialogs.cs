@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Windows.Forms;
-using ElraLor.Abstractions.Processes;
 using ElraLor.Abstractions.Registry;
 
 namespace ElraLor.LiveSync.Revit.Dialogs;
@@ -37,14 +36,14 @@ public abstract class OptionsDialog<TOptions> where TOptions : OptionsBase, new(
             panel.Controls.AddRange([new Label { Text = "File", AutoSize = true }, file]);
         var insertionPoint = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
         insertionPoint.Items.AddRange(["Project base point", "Survey point"]);
-        insertionPoint.SelectedIndex = Math.Clamp(options.InsertionPoint, 0, 1);
+        insertionPoint.SelectedIndex = Math.Min(Math.Max(options.InsertionPoint, 0), 1);
         panel.Controls.AddRange([new Label { Text = "Insertion point", AutoSize = true }, insertionPoint]);
-        var checkBoxes = new Dictionary<CheckBox, PropertyInfo>();
+        var checkBoxes = new List<(CheckBox, PropertyInfo)>();
         foreach (var name in boolProperties)
         {
             var property = typeof(TOptions).GetProperty(name)!;
             var box = new CheckBox { Text = name, AutoSize = true, Checked = (bool)property.GetValue(options)! };
-            checkBoxes.Add(box, property);
+            checkBoxes.Add((box, property));
             panel.Controls.Add(box);
         }
         var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
@@ -115,26 +114,3 @@ public class DialogExporterEx : DialogExporter
         : base(registryProvider, nameof(OptionsExporter.SkipInteriorDetails), nameof(OptionsExporter.CollectTextures), nameof(OptionsExporter.EmbedTextures),
             nameof(OptionsExporter.ExportNodes), nameof(OptionsExporter.ExportLights), nameof(OptionsExporter.StrictMode)) { }
 }
-
-/// <summary>The product and its version, with a link to support.</summary>
-public abstract class AboutDialog(string product, LorderoVersionInformation version, EndPoints endPoints, IProcessProvider processProvider)
-{
-    public void ShowDialog()
-    {
-        using var form = new Form { Text = "About " + product, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterScreen };
-        var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(8) };
-        var link = new LinkLabel { Text = endPoints.UrlPluginSupport, AutoSize = true };
-        link.LinkClicked += (_, _) => processProvider.OpenUrl(endPoints.UrlPluginSupport);
-        var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-        panel.Controls.AddRange([new Label { Text = $"{product} for Autodesk® Revit® v{version.AssemblyBuildVersion}", AutoSize = true }, link, ok]);
-        form.Controls.Add(panel);
-        form.AcceptButton = ok;
-        form.ShowDialog();
-    }
-}
-
-public class DialogAbout(LorderoVersionInformation version, EndPoints endPoints, IProcessProvider processProvider)
-    : AboutDialog("Lordero LiveSync", version, endPoints, processProvider);
-
-public class DialogAboutLorderoView(LorderoVersionInformation version, EndPoints endPoints, IProcessProvider processProvider)
-    : AboutDialog("Lordero View", version, endPoints, processProvider);

@@ -1,0 +1,4 @@
+namespace ElraLor.LiveSync.Revit.LiveSync
+{
+	public enum LiveSyncConnectionType { LorderoPro, LorderoView }
+}
