@@ -97,16 +97,4 @@ namespace ElraLor.LiveSync.Revit
 		OptionsExporter ShowOptionsExporter(bool advanced, string fileName, string lastDir);
 		ISpinnerWindow ShowSpinnerWindow();
 	}
-
-	public class EndPoints
-	{
-		public required string UrlLorderoWww { get; init; }
-		public required string UrlPluginSupport { get; init; }
-
-		public static EndPoints Create(RevitVersionInformation revitVersion, LorderoVersionInformation lorderoVersion) => new()
-		{
-			UrlLorderoWww = "https://lordero.com",
-			UrlPluginSupport = $"https://lordero.com/support/livesync-revit?revit={Uri.EscapeDataString(revitVersion.RevitNumber)}&version={lorderoVersion.AssemblyShortVersion}",
-		};
-	}
 }
