@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB
 			var root = json.RootElement;
 			string Text(JsonElement e, string name) => e.TryGetProperty(name, out var v) ? v.GetString() ?? "" : "";
 			XYZ Point(JsonElement e) => new(e[0].GetDouble(), e[1].GetDouble(), e[2].GetDouble());
+			Color Rgb(JsonElement e) => new(e[0].GetByte(), e[1].GetByte(), e[2].GetByte());
 			IEnumerable<JsonElement> List(string name) => root.TryGetProperty(name, out var v) ? v.EnumerateArray() : Enumerable.Empty<JsonElement>();
 
 			var path = Text(root, "path");
@@ -33,8 +34,7 @@ namespace Autodesk.Revit.DB
 			var materials = new Dictionary<string, Material>();
 			foreach (var m in List("materials"))
 			{
-				var c = m.GetProperty("color");
-				var material = materials[Text(m, "name")] = document.Add(new Material { Name = Text(m, "name"), Color = new Color(c[0].GetByte(), c[1].GetByte(), c[2].GetByte()) });
+				var material = materials[Text(m, "name")] = document.Add(new Material { Name = Text(m, "name"), Color = Rgb(m.GetProperty("color")) });
 				if (m.TryGetProperty("texture", out var texture))
 				{
 					var bitmap = new Asset { Properties = { new AssetPropertyString { Name = "unifiedbitmap_Bitmap", Value = texture.GetString() ?? "" } } };
@@ -55,8 +55,7 @@ namespace Autodesk.Revit.DB
 				}
 				if (e.TryGetProperty("light", out var l))
 				{
-					var f = l.GetProperty("filter");
-					var lightType = new LightType { InitialColor = new InitialColor(l.GetProperty("temperature").GetDouble()), ColorFilter = new Color(f[0].GetByte(), f[1].GetByte(), f[2].GetByte()) };
+					var lightType = new LightType { InitialColor = new InitialColor(l.GetProperty("temperature").GetDouble()), ColorFilter = Rgb(l.GetProperty("filter")) };
 					element.TypeId = document.Add(new Element { Name = element.Name + " Type", LightType = lightType }).Id;
 					element.LightOrigin = Point(l.GetProperty("origin"));
 				}

@@ -87,7 +87,7 @@ public class ExportContext : IExportContext
         current?.Content.Add(new SceneContent
         {
             Material = currentMaterial,
-            Positions = node.GetPoints().Select(p => new Vector3((float)p.X, (float)p.Y, (float)p.Z)).ToList(),
+            Positions = node.GetPoints().Select(p => p.ToVector()).ToList(),
             Indices = node.GetFacets().SelectMany(f => new[] { f.V1, f.V2, f.V3 }).ToList(),
             UVs = node.GetUVs().Select(uv => new Vector2((float)uv.U, (float)uv.V)).ToList(),
         });

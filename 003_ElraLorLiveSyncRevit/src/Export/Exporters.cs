@@ -61,6 +61,11 @@ public class TextureFileFinder
     }
 }
 
+internal static class XyzExtensions
+{
+    public static Vector3 ToVector(this XYZ xyz) => new((float)xyz.X, (float)xyz.Y, (float)xyz.Z);
+}
+
 public class LightExporter
 {
     /// <summary>
@@ -71,10 +76,9 @@ public class LightExporter
     {
         if (LightType.GetLightType(document, node.SymbolId) is not { } lightType)
             return null;
-        var origin = node.GetTransform().Origin;
         return new SceneLight
         {
-            Position = new Vector3((float)origin.X, (float)origin.Y, (float)origin.Z),
+            Position = node.GetTransform().Origin.ToVector(),
             Color = ColorTools.ConvertColorTemperatureToRgb(lightType.GetInitialColor().Temperature) * lightType.GetColorFilter().ToVector(),
         };
     }
@@ -88,15 +92,13 @@ public class CameraExporter
     public Camera ExportCamera(View3D view, DocumentCoordinateSystem coordinateSystem)
     {
         var orientation = view.GetOrientation();
-        var position = ToVector(orientation.EyePosition);
-        var direction = ToVector(orientation.ForwardDirection);
-        var up = ToVector(orientation.UpDirection);
+        var position = orientation.EyePosition.ToVector();
+        var direction = orientation.ForwardDirection.ToVector();
+        var up = orientation.UpDirection.ToVector();
         return view.IsPerspective
             ? new PerspectiveCamera { Position = position, Direction = direction, Up = up, VerticalFieldOfViewDeg = 50 }
             : new OrthogonalCamera { Position = position, Direction = direction, Up = up };
     }
-
-    private static Vector3 ToVector(XYZ xyz) => new((float)xyz.X, (float)xyz.Y, (float)xyz.Z);
 }
 
 public class SunPositionExporter
