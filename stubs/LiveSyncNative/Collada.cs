@@ -1,6 +1,7 @@
 /*
  * Stand-in for the native LiveSync layer (see README): the COLLADA exporter. It writes the meshes,
- * materials (with their textures), lights and cameras of a document as a COLLADA 1.4 .dae (XML) file.
+ * materials (with their textures), lights and cameras of a document as a COLLADA 1.4 .dae (XML) file,
+ * with the scene's node hierarchy where ExportNodes is set.
  */
 using System.Globalization;
 using System.Xml.Linq;
@@ -77,6 +78,17 @@ namespace LiveSync.Collada
 
 			var geometries = new XElement(ns + "library_geometries");
 			var scene = new XElement(ns + "visual_scene", new XAttribute("id", "scene"));
+			// With ExportNodes, the scene's nodes: one per node path ("root/element"), under its parent path's node.
+			var nodes = new Dictionary<string, XElement>();
+			XElement Node(string path)
+			{
+				if (!nodes.TryGetValue(path, out var node))
+				{
+					nodes[path] = node = new XElement(ns + "node", new XAttribute("id", $"path{nodes.Count}"), new XAttribute("name", path));
+					(path.Contains('/') ? Node(path[..path.LastIndexOf('/')]) : scene).Add(node);
+				}
+				return node;
+			}
 			foreach (var mesh in meshes)
 			{
 				var positions = Get(mesh, "positions");
@@ -101,10 +113,10 @@ namespace LiveSync.Collada
 					instance.Add(new XElement(ns + "bind_material", new XElement(ns + "technique_common",
 						new XElement(ns + "instance_material", new XAttribute("symbol", "m"), new XAttribute("target", $"#material{material}"),
 						new XElement(ns + "bind_vertex_input", new XAttribute("semantic", "UV"), new XAttribute("input_semantic", "TEXCOORD"), new XAttribute("input_set", 0))))));
-				var node = new XElement(ns + "node", new XAttribute("id", $"node{mesh.Id}"), new XAttribute("name", mesh.Name));
-				if (mesh.Values.TryGetValue("transform", out var matrix)) node.Add(new XElement(ns + "matrix", Join(matrix)));
-				node.Add(instance);
-				scene.Add(node);
+				if (settings.ExportNodes)
+					Node(mesh.Name).Add(instance);
+				else
+					scene.Add(new XElement(ns + "node", new XAttribute("id", $"node{mesh.Id}"), new XAttribute("name", mesh.Name), instance));
 			}
 
 			var libLights = new XElement(ns + "library_lights");
@@ -112,7 +124,7 @@ namespace LiveSync.Collada
 			{
 				libLights.Add(new XElement(ns + "light", new XAttribute("id", $"light{light.Id}"), new XAttribute("name", light.Name),
 					new XElement(ns + "technique_common", new XElement(ns + "point", new XElement(ns + "color", Join(Get(light, "color", 1, 1, 1).Take(3)))))));
-				scene.Add(new XElement(ns + "node", new XAttribute("id", $"node{light.Id}"),
+				(settings.ExportNodes ? Node(light.Name) : scene).Add(new XElement(ns + "node", new XAttribute("id", $"node{light.Id}"),
 					new XElement(ns + "translate", Join(Get(light, "position", 0, 0, 0))),
 					new XElement(ns + "instance_light", new XAttribute("url", $"#light{light.Id}"))));
 			}

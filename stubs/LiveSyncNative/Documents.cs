@@ -111,21 +111,23 @@ namespace LiveSync
 
 		public static string ToJson(DocumentData document) => JsonSerializer.Serialize(document, new JsonSerializerOptions { WriteIndented = true });
 	}
+
+	/// <summary>The document requests that the wrapper makes with its own enums, whose values these share.</summary>
+	public static class DocumentCreator
+	{
+		/// <summary>Sends CloseRequested to the listeners for each open document of the type and app; false when there is none.</summary>
+		public static bool request_close_all<TType, TApp>(TType type, TApp target_app) where TType : struct, Enum where TApp : struct, Enum
+		{
+			var open = Documents.Matching((DocumentType)Convert.ToInt32(type), (ActApp.ActAppType)Convert.ToInt32(target_app)).Where(d => d.WriterOpen).ToList();
+			foreach (var document in open)
+				ActApp.CallListeners((ulong)ActApp.Notification.CloseRequested, 0);
+			return open.Count > 0;
+		}
+	}
 }
 
 public static unsafe partial class Module1
 {
-	/// <summary>Closes all documents of the type and app: they leave the store and the apps are told.</summary>
-	public static bool IsDocumentTypeSupported(LiveSync.DocumentType type, LiveSync.ActApp.ActAppType app)
-	{
-		foreach (var document in LiveSync.Documents.Matching(type, app).ToList())
-		{
-			LiveSync.Documents.All.Remove(document.Id);
-			LiveSync.ActApp.Deliver(Active.Where(a => a.ProcessId != (uint)Environment.ProcessId), LiveSync.ActApp.Notification.CloseRequested, 0);
-		}
-		return true;
-	}
-
 	public static LiveSync.BufferType* bzb(LiveSync.BufferType* type, LiveSync.MeshBufferSemantic semantic) { type->value = (ulong)semantic; return type; }
 	public static LiveSync.BufferType* bzb(LiveSync.BufferType* type, ulong value) { type->value = value; return type; }
 	public static ulong bzc(LiveSync.BufferType* type) => type->value;

@@ -23,6 +23,7 @@ namespace Autodesk.Revit.DB
 
 	public class XYZ
 	{
+		public static readonly XYZ Zero = new(0, 0, 0);
 		public XYZ(double x, double y, double z) { X = x; Y = y; Z = z; }
 		public double X { get; }
 		public double Y { get; }
@@ -145,8 +146,30 @@ namespace Autodesk.Revit.DB
 		public string PlaceName { get; set; } = "";
 	}
 
+	/// <summary>The project base point or the survey point, in the model's coordinates.</summary>
+	public class BasePoint
+	{
+		public XYZ Position { get; set; } = XYZ.Zero;
+		public static BasePoint GetProjectBasePoint(Document document) => document.ProjectBasePoint;
+		public static BasePoint GetSurveyPoint(Document document) => document.SurveyPoint;
+	}
+
+	public class ProjectPosition
+	{
+		public double Angle { get; init; }
+	}
+
+	public class ProjectLocation
+	{
+		/// <summary>The project's angle to true north, in radians.</summary>
+		public double AngleToTrueNorth { get; set; }
+		public ProjectPosition GetProjectPosition(XYZ point) => new() { Angle = AngleToTrueNorth };
+	}
+
 	public class Document
 	{
+		internal readonly BasePoint ProjectBasePoint = new(), SurveyPoint = new();
+		public ProjectLocation ActiveProjectLocation { get; } = new();
 		private readonly Dictionary<ElementId, Element> elements = new();
 		private int nextId = 1;
 		public string Title { get; set; } = "";

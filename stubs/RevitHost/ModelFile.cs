@@ -5,9 +5,12 @@
  *   "materials": [ { "name": "Red", "color": [255, 0, 0] }, { "name": "Brick", "color": [150, 80, 60], "texture": "brick.png" } ],
  *   "elements": [ { "name": "Wall", "category": "Walls", "material": "Red", "points": [[0,0,0],[1,0,0],[0,0,1]], "facets": [[0,1,2]], "uvs": [[0,0],[1,0],[0,1]] },
  *                 { "name": "Lamp", "category": "Lighting Fixtures", "light": { "origin": [0,0,2], "temperature": 3000, "filter": [255,255,255] } } ],
- *   "views": [ { "name": "{3D}", "perspective": true, "eye": [0,-10,2], "forward": [0,1,0], "up": [0,0,1] } ] }
+ *   "views": [ { "name": "{3D}", "perspective": true, "eye": [0,-10,2], "forward": [0,1,0], "up": [0,0,1] } ],
+ *   "basePoint": [10,5,0], "surveyPoint": [0,0,0], "angleToTrueNorth": 0.5 }
  * The path is taken relative to the JSON file; an empty path is an unsaved model. The first view
  * is the active one. A material's texture becomes the diffuse bitmap of its render appearance.
+ * The base point and survey point lie at the origin, and the angle to true north (radians) is 0,
+ * where their keys are absent.
  */
 using System.IO;
 using System.Text.Json;
@@ -31,6 +34,9 @@ namespace Autodesk.Revit.DB
 				Title = Text(root, "title"),
 				PathName = path == "" ? "" : Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(jsonFile))!, path)),
 			};
+			if (root.TryGetProperty("basePoint", out var basePoint)) BasePoint.GetProjectBasePoint(document).Position = Point(basePoint);
+			if (root.TryGetProperty("surveyPoint", out var surveyPoint)) BasePoint.GetSurveyPoint(document).Position = Point(surveyPoint);
+			if (root.TryGetProperty("angleToTrueNorth", out var angle)) document.ActiveProjectLocation.AngleToTrueNorth = angle.GetDouble();
 			var materials = new Dictionary<string, Material>();
 			foreach (var m in List("materials"))
 			{

@@ -1,44 +1,47 @@
+/*
+ * Convenience overloads that create a document or ask open documents to close. Each overload fills
+ * the missing arguments with DocumentType.LiveSync, ActAppType.All and, for creation, 5000.
+ * Creation ends in the four-argument CreateDocument, and closing calls the native
+ * request_close_all directly and returns its bool.
+ */
+using System;
 using System.Diagnostics.CodeAnalysis;
-using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
-using System.Runtime.ExceptionServices;
+using System.Linq;
 
-namespace LiveSyncNET {
-public sealed partial class DocumentCreator {
+namespace LiveSyncNET
+{
+    public sealed partial class DocumentCreator
+    {
+        public static DocumentWriter CreateDocument([DisallowNull] String name, DocumentType type, ActAppType target_app)
+        {
+            // All three shorter overloads pass the same 5000 as the last argument, so they differ
+            // only in type and target app.
+            return CreateDocument(name, type, target_app, 5000);
+        }
 
-   /// <summary>
-   /// Each shorter overload fills in the fourth argument as 5000.
-   /// </summary>
-   public static DocumentWriter CreateDocument( [DisallowNull]string name,  DocumentType type,  ActAppType target_app) { return CreateDocument(name, type, target_app, (ulong)5000); }
+        public static DocumentWriter CreateDocument([DisallowNull] String name, DocumentType type)
+        {
+            return CreateDocument(name, type, ActAppType.All, 5000);
+        }
 
-   /// <summary>
-   /// The target app defaults to All.
-   /// </summary>
-   public static DocumentWriter CreateDocument( [DisallowNull]string name,  DocumentType type) { return CreateDocument(name, type, LiveSyncNET.ActAppType.All, (ulong)5000); }
+        public static DocumentWriter CreateDocument([DisallowNull] String name)
+        {
+            return CreateDocument(name, DocumentType.LiveSync, ActAppType.All, 5000);
+        }
 
-   /// <summary>
-   /// Defaults to a LiveSync document for all apps.
-   /// </summary>
-   public static DocumentWriter CreateDocument( [DisallowNull]string name) { return CreateDocument(name, LiveSyncNET.DocumentType.LiveSync, LiveSyncNET.ActAppType.All, (ulong)5000); }
+        public static bool RequestCloseAll(DocumentType type, ActAppType target_app)
+        {
+            return LiveSync.DocumentCreator.request_close_all(type, target_app);
+        }
 
-   [return: MarshalAs(UnmanagedType.U1)]
-      public static bool RequestCloseAll( DocumentType type, ActAppType target_app )
-   {
-      bool tmp = Module1.IsDocumentTypeSupported( (LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app );
-      return tmp;
-   }
-   [return: MarshalAs(UnmanagedType.U1)]
-      public static bool RequestCloseAll( DocumentType type )
-   {
-      bool tmp = Module1.IsDocumentTypeSupported( (LiveSync.DocumentType)type,  LiveSync.ActApp.ActAppType.All);
-      return tmp;
-   }
-   [return: MarshalAs(UnmanagedType.U1)]
-      public static bool RequestCloseAll()
-   {
-      bool tmp = Module1.IsDocumentTypeSupported( LiveSync.DocumentType.All,  LiveSync.ActApp.ActAppType.All);
-      return tmp;
-   }
+        public static bool RequestCloseAll(DocumentType type)
+        {
+            return LiveSync.DocumentCreator.request_close_all(type, ActAppType.All);
+        }
+
+        public static bool RequestCloseAll()
+        {
+            return LiveSync.DocumentCreator.request_close_all(DocumentType.LiveSync, ActAppType.All);
+        }
+    }
 }
-
-} // LiveSyncNET

@@ -33,9 +33,7 @@ public class ExportContext : IExportContext
         this.lightExporter = lightExporter;
         this.cachedMeshes = cachedMeshes;
         CachedMaterials = cachedMaterials;
-        // The stand-in host keeps its base point, survey point and origin together, so every
-        // coordinate system is the identity.
-        root = new SceneNode { Id = new SpecialSceneId { Name = coordinateSystem.ToString() }, Transform = Matrix4x4.Identity };
+        root = new SceneNode { Id = new SpecialSceneId { Name = coordinateSystem.ToString() }, Transform = document.GetTransform(coordinateSystem) };
     }
 
     public Dictionary<SceneMaterialId, MaterialData> CachedMaterials { get; }
@@ -53,6 +51,12 @@ public class ExportContext : IExportContext
         var id = new ElementSceneId { Id = elementId.Value() };
         if (cachedMeshes.TryGetValue(id, out var cached))
         {
+            // A material that left the cache after an edit is exported again for the cached meshes.
+            foreach (var material in cached.Content.Select(c => c.Material).Where(m => !CachedMaterials.ContainsKey(m)).ToList())
+            {
+                var (materialId, data) = materialExporter.Export(document, new ElementId(material.Id));
+                CachedMaterials.TryAdd(materialId, data);
+            }
             root.Children[id] = cached;
             return RenderNodeAction.Skip;
         }

@@ -66,6 +66,32 @@ internal static class XyzExtensions
     public static Vector3 ToVector(this XYZ xyz) => new((float)xyz.X, (float)xyz.Y, (float)xyz.Z);
 }
 
+internal static class CoordinateSystemExtensions
+{
+    /// <summary>SurveyPoint and OriginWithNorthAngle turn the scene to true north.</summary>
+    public static bool IsTurnedToTrueNorth(this DocumentCoordinateSystem coordinateSystem) =>
+        coordinateSystem is DocumentCoordinateSystem.SurveyPoint or DocumentCoordinateSystem.OriginWithNorthAngle;
+
+    /// <summary>The project's angle to true north, in radians.</summary>
+    public static double GetAngleToTrueNorth(this Document document) => document.ActiveProjectLocation.GetProjectPosition(XYZ.Zero).Angle;
+
+    /// <summary>
+    /// Moves the project base point (BasePoint) or the survey point (SurveyPoint) to the origin,
+    /// then turns the scene by the angle to true north where the coordinate system says so.
+    /// </summary>
+    public static Matrix4x4 GetTransform(this Document document, DocumentCoordinateSystem coordinateSystem)
+    {
+        var origin = coordinateSystem switch
+        {
+            DocumentCoordinateSystem.BasePoint => BasePoint.GetProjectBasePoint(document).Position.ToVector(),
+            DocumentCoordinateSystem.SurveyPoint => BasePoint.GetSurveyPoint(document).Position.ToVector(),
+            _ => Vector3.Zero,
+        };
+        var turn = coordinateSystem.IsTurnedToTrueNorth() ? Matrix4x4.CreateRotationZ(-(float)document.GetAngleToTrueNorth()) : Matrix4x4.Identity;
+        return Matrix4x4.CreateTranslation(-origin) * turn;
+    }
+}
+
 public class LightExporter
 {
     /// <summary>
@@ -87,14 +113,16 @@ public class LightExporter
 public class CameraExporter
 {
     /// <summary>
-    /// The view's eye and direction; a view that isn't perspective gives an orthogonal camera.
+    /// The view's eye and direction, placed as the scene is; a view that isn't perspective gives an
+    /// orthogonal camera.
     /// </summary>
     public Camera ExportCamera(View3D view, DocumentCoordinateSystem coordinateSystem)
     {
         var orientation = view.GetOrientation();
-        var position = orientation.EyePosition.ToVector();
-        var direction = orientation.ForwardDirection.ToVector();
-        var up = orientation.UpDirection.ToVector();
+        var transform = view.Document.GetTransform(coordinateSystem);
+        var position = Vector3.Transform(orientation.EyePosition.ToVector(), transform);
+        var direction = Vector3.TransformNormal(orientation.ForwardDirection.ToVector(), transform);
+        var up = Vector3.TransformNormal(orientation.UpDirection.ToVector(), transform);
         return view.IsPerspective
             ? new PerspectiveCamera { Position = position, Direction = direction, Up = up, VerticalFieldOfViewDeg = 50 }
             : new OrthogonalCamera { Position = position, Direction = direction, Up = up };
@@ -104,7 +132,8 @@ public class CameraExporter
 public class SunPositionExporter
 {
     /// <summary>
-    /// The sun of the view's shadow settings at the document's site.
+    /// The sun of the view's shadow settings at the document's site; the north angle is the
+    /// project's angle to true north where the scene isn't turned to true north.
     /// </summary>
     public SunPosition ExportSun(View3D view, DocumentCoordinateSystem coordinateSystem)
     {
@@ -114,6 +143,7 @@ public class SunPositionExporter
             LocationName = site.PlaceName,
             Latitude = site.Latitude,
             Longitude = site.Longitude,
+            NorthAngle = coordinateSystem.IsTurnedToTrueNorth() ? 0 : view.Document.GetAngleToTrueNorth(),
             Time = view.SunAndShadowSettings.StartDateAndTime,
         };
     }

@@ -11,7 +11,7 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 {
 	/// <summary>
 	/// One running live link: exports the view's scene into the live document at start, again on
-	/// idle after the model changed, and the camera when it moved and camera sync is on. Changes
+	/// idle after the model changed, and the camera when the view moved and camera sync is on. Changes
 	/// made while paused are sent on resume.
 	/// </summary>
 	public class RevitLiveDocument
@@ -24,6 +24,7 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 		private bool paused;
 		private bool modelChanged;
 		private bool cameraChanged;
+		private Camera? sentCamera;
 
 		public RevitLiveDocument(ILoggerFactory loggerFactory, ILogger<RevitLiveDocument> logger, RevitVersionInformation revitVersion, LorderoVersionInformation lorderoVersion)
 		{
@@ -70,6 +71,7 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 			new CustomExporter(Document, context) { IncludeGeometricObjects = true }.Export(View);
 			var camera = CameraSyncEnabled ? CameraExporter.ExportCamera(View, CoordinateSystem) : null;
 			LiveSyncConnector.Send(context.GetScene(), context.CachedMaterials, SunPositionExporter.ExportSun(View, CoordinateSystem), camera);
+			sentCamera = camera ?? sentCamera;
 			modelChanged = cameraChanged = false;
 		}
 
@@ -84,6 +86,7 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 		{
 			closeListener?.Dispose();
 			LiveSyncConnector.Dispose();
+			LiveSyncNET.DocumentCreator.DeleteDocument(LiveSyncConnector.Document.DocumentId);
 			LiveSyncConnector.Document.Dispose();
 		}
 
@@ -112,7 +115,10 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 		public void OnDocumentChanged(object? sender, DocumentChangedEventArgs e)
 		{
 			foreach (var id in e.GetModifiedElementIds().Concat(e.GetDeletedElementIds()))
+			{
 				cachedMeshes.Remove(new ElementSceneId { Id = id.Value() });
+				cachedMaterials.Remove(new SceneMaterialId(id.Value()));
+			}
 			modelChanged = true;
 		}
 
@@ -128,9 +134,9 @@ namespace ElraLor.LiveSync.Revit.LiveSync
 				return;
 			if (modelChanged)
 				Export();
-			else if (cameraChanged && CameraSyncEnabled)
+			else if (CameraSyncEnabled && CameraExporter.ExportCamera(View, CoordinateSystem) is var camera && (cameraChanged || camera != sentCamera))
 			{
-				LiveSyncConnector.SendCamera(CameraExporter.ExportCamera(View, CoordinateSystem));
+				LiveSyncConnector.SendCamera(sentCamera = camera);
 				cameraChanged = false;
 			}
 		}
