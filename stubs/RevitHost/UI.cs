@@ -183,9 +183,21 @@ namespace Autodesk.Revit.UI
 
 	public class UIControlledApplication
 	{
-		public UIControlledApplication(ControlledApplication application) { ControlledApplication = application; }
+		private readonly global::Windows.Win32.Foundation.HWND statusBar;
+
+		/// <summary>Opens the main window with its status bar.</summary>
+		public UIControlledApplication(ControlledApplication application)
+		{
+			ControlledApplication = application;
+			var mainWindow = global::Windows.Win32.PInvoke.CreateWindowEx("Revit", "Revit", default);
+			MainWindowHandle = mainWindow.Value;
+			statusBar = global::Windows.Win32.PInvoke.CreateWindowEx("msctls_statusbar32", "", mainWindow);
+		}
+
 		public ControlledApplication ControlledApplication { get; }
-		public nint MainWindowHandle { get; init; }
+		public nint MainWindowHandle { get; }
+		/// <summary>What the main window's status bar shows.</summary>
+		public string StatusText => global::Windows.Win32.PInvoke.GetWindowText(statusBar);
 		public AddInId? ActiveAddInId { get; set; }
 		public Dictionary<string, List<RibbonPanel>> Tabs { get; } = new();
 

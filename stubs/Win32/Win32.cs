@@ -1,7 +1,9 @@
 /*
  * Stand-in for the Win32 calls that the add-in makes (see README); the generator package that
  * would make them is not served here. There is no window system or console API on this machine:
- * window lookups find nothing and console modes can't be read. HashData hashes for real.
+ * windows are entries in this process's table (class, text and parent; nothing is drawn), which
+ * the host stand-in fills with its main window and status bar, and console modes can't be read.
+ * HashData hashes for real.
  */
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
@@ -58,8 +60,44 @@ namespace Windows.Win32
 			return new HRESULT(0);
 		}
 
-		public static HWND FindWindowEx(HWND parent, HWND childAfter, string className, string windowName) => HWND.Null;
-		public static BOOL SetWindowText(HWND hwnd, string text) => new(false);
+		private static readonly List<(string ClassName, string Text, HWND Parent)> windows = new();
+
+		/// <summary>Makes a window of the class under the parent; handles count from 1.</summary>
+		public static HWND CreateWindowEx(string className, string windowName, HWND parent)
+		{
+			lock (windows)
+			{
+				windows.Add((className, windowName, parent));
+				return new HWND(windows.Count);
+			}
+		}
+
+		/// <summary>The next child of the parent after childAfter with the class (and the name, where one is given).</summary>
+		public static HWND FindWindowEx(HWND parent, HWND childAfter, string className, string windowName)
+		{
+			lock (windows)
+			{
+				for (int i = (int)childAfter.Value; i < windows.Count; i++)
+					if (windows[i].Parent.Value == parent.Value && windows[i].ClassName == className && (string.IsNullOrEmpty(windowName) || windows[i].Text == windowName))
+						return new HWND(i + 1);
+				return HWND.Null;
+			}
+		}
+
+		public static BOOL SetWindowText(HWND hwnd, string text)
+		{
+			lock (windows)
+			{
+				if (hwnd.Value < 1 || hwnd.Value > windows.Count) return new(false);
+				windows[(int)hwnd.Value - 1] = windows[(int)hwnd.Value - 1] with { Text = text };
+				return new(true);
+			}
+		}
+
+		public static string GetWindowText(HWND hwnd)
+		{
+			lock (windows) return hwnd.Value >= 1 && hwnd.Value <= windows.Count ? windows[(int)hwnd.Value - 1].Text : "";
+		}
 		public static BOOL AllocConsole() => new(false);
 		public static SafeFileHandle GetStdHandle_SafeHandle(STD_HANDLE handle) => new(IntPtr.Zero, false);
 

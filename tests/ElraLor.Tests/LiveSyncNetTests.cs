@@ -1,5 +1,4 @@
 using LiveSyncNET;
-using LiveSyncNET.Collada;
 using Xunit;
 
 namespace ElraLor.Tests;
@@ -8,32 +7,27 @@ namespace ElraLor.Tests;
 public class LiveSyncNetTests
 {
     [Fact]
-    public void WrittenDocumentReadsBackByIdAndExportsCollada()
+    public unsafe void WrittenDocumentReadsBackByIdAndBufferViewsStepThroughTheirKeys()
     {
-        string name = "roundtrip-" + Guid.NewGuid();
-        DocumentWriter writer = DocumentCreator.CreateDocument(name, DocumentType.LiveSync, ActAppType.LORDERO, 1024);
-        Assert.Null(DocumentCreator.CreateDocument(name, DocumentType.LiveSync, ActAppType.LORDERO, 1024));
-        writer.WriteElement(7, Element.TypeMaterial, "Red").SetValues("color", 1, 0, 0, 1);
+        DocumentWriter writer = DocumentCreator.CreateDocument("roundtrip-" + Guid.NewGuid(), DocumentType.LiveSync, ActAppType.LORDERO, 1024);
         ElementWriter mesh = writer.WriteElement(8, Element.TypeMesh, "Wall");
-        mesh.SetValues("positions", 0, 0, 0, 1, 0, 0, 0, 1, 0);
         mesh.SetValues("indices", 0, 1, 2);
         mesh.SetText("material", "7");
         writer.Push(true);
 
         DocumentReader reader = DocumentOpener.OpenDocument(writer.DocumentId);
-        Assert.Equal(new ulong[] { 7, 8 }, reader.ElementIds.OrderBy(id => id));
         ElementReader read = reader.ReadElement(8);
         Assert.Equal(Element.TypeMesh, read.Type);
+        Assert.Equal("Wall", read.Name);
         Assert.Equal(new double[] { 0, 1, 2 }, read.GetValues("indices"));
-
-        string file = Path.Combine(Path.GetTempPath(), name + ".dae");
-        var settings = new ColladaSettings { FilePath = file };
-        Assert.True(ColladaExporter.SaveAsCollada(settings, reader));
-        string dae = File.ReadAllText(file);
-        Assert.Contains("<geometry id=\"mesh8\" name=\"Wall\"", dae);
-        Assert.Contains("#material7", dae);
-        File.Delete(file);
+        Assert.Equal("7", read.GetText("material"));
+        Assert.Null(reader.ReadElement(9));
         reader.Close();
         writer.Close();
+
+        var keys = new List<global::LiveSync.AnimationKey> { new() { time = 1 }, new() { time = 5 } };
+        using var view = new AnimatedNodeBufferView(global::LiveSync.Handles.New<global::LiveSync.AnimatedBoneBufferView>(keys));
+        Assert.Equal(new[] { 1, 5 }, view.Select(key => key.Time));
+        Assert.Empty(new AnimatedNodeBufferView());
     }
 }

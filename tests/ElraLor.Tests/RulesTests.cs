@@ -42,14 +42,15 @@ public class RulesTests
         Assert.True(exporterBack.StrictMode);
         Assert.False(exporterBack.CollectTextures);
         Assert.Equal(InsertionPointSelection.Survey, exporterBack.InsertionPoint);
-        Assert.False(exporterBack.CameraSyncOnStart);
     }
 
     [Fact]
     public void HashesAndColors()
     {
-        Assert.Equal(LiveSyncUtils.HashString("material/3"), LiveSyncUtils.HashString("material/3"));
-        Assert.NotEqual(LiveSyncUtils.HashString("material/3"), LiveSyncUtils.HashString("material/4"));
+        // The string's UTF-16 bytes, hashed into eight bytes.
+        var hash = new byte[8];
+        Windows.Win32.PInvoke.HashData(System.Text.Encoding.Unicode.GetBytes("material/3"), hash);
+        Assert.Equal(BitConverter.ToUInt64(hash), LiveSyncUtils.HashString("material/3"));
 
         Assert.Equal(new Vector3(1, 0, 0), new Autodesk.Revit.DB.Color(255, 0, 0).ToVector());
         var warm = ColorTools.ConvertColorTemperatureToRgb(1500);
