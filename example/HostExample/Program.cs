@@ -1,6 +1,6 @@
 // The host's part, and no more: start the add-in, open the model given on the command line, run
-// the ribbon commands named after it with document-changed and idling events between them, print
-// what the add-in did, shut it down. Usage:
+// the ribbon commands named after it with a moved element, an orbit of the view and an idle
+// between them, print what the add-in did, shut it down. Usage:
 //   HostExample <model.json> [start|pause|resume|start-view|camera-sync|stop|export <file.dae>|settings]...
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
@@ -34,6 +34,7 @@ Result Run<THandler>() where THandler : IExternalCommandHandler
     return new CommandBase<THandler>().Execute(new ExternalCommandData { Application = ui }, ref message, new ElementSet());
 }
 
+var status = controlled.StatusText;
 for (int i = 1; i < args.Length; i++)
 {
     Console.WriteLine($"> {args[i]}");
@@ -50,6 +51,8 @@ for (int i = 1; i < args.Length; i++)
             _ => throw new ArgumentException("unknown command " + args[i]),
         };
         Console.WriteLine($"  {result}");
+        if (controlled.StatusText != status)
+            Console.WriteLine($"  [status bar] {status = controlled.StatusText}");
     }
     catch (FileNotFoundException ex) when (ex.FileName?.StartsWith("System.Windows.Forms") == true)
     {
@@ -62,6 +65,13 @@ for (int i = 1; i < args.Length; i++)
     {
         moved.Points[0] = new XYZ(moved.Points[0].X, moved.Points[0].Y, moved.Points[0].Z + 0.1);
         controlled.ControlledApplication.Raise(new DocumentChangedEventArgs { Document = document, Modified = [moved.Id], TransactionNames = ["Move"] });
+    }
+    // ... and orbits the active 3D view a little about the vertical axis.
+    if (document.ActiveView is View3D view)
+    {
+        static XYZ Turn(XYZ v) => new(v.X * Math.Cos(0.1) - v.Y * Math.Sin(0.1), v.X * Math.Sin(0.1) + v.Y * Math.Cos(0.1), v.Z);
+        var orientation = view.GetOrientation();
+        view.Orientation = new ViewOrientation3D(Turn(orientation.EyePosition), Turn(orientation.UpDirection), Turn(orientation.ForwardDirection));
     }
     controlled.Idle(ui);
     PrintLiveDocuments();
@@ -81,9 +91,13 @@ static void PrintLiveDocuments()
         var elements = reader.ElementIds.Select(reader.ReadElement).ToList();
         Console.WriteLine($"  live document {id}: " + string.Join(", ", elements.GroupBy(e => TypeName(e.Type)).Select(g => $"{g.Count()} {g.Key}")));
         foreach (var mesh in elements.Where(e => e.Type == LiveSyncNET.Element.TypeMesh))
-            Console.WriteLine($"    mesh {mesh.Name}: {mesh.GetValues("positions").Length / 3} points, {mesh.GetValues("indices").Length / 3} triangles");
+            Console.WriteLine($"    mesh {mesh.Name}: {mesh.GetValues("positions").Length / 3} points from {Point(mesh.GetValues("positions"))}, {mesh.GetValues("indices").Length / 3} triangles");
+        foreach (var camera in elements.Where(e => e.Type == LiveSyncNET.Element.TypeCamera))
+            Console.WriteLine($"    camera eye {Point(camera.GetValues("eye"))}");
     }
 }
+
+static string Point(double[] values) => $"({string.Join(", ", values.Take(3).Select(v => v.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)))})";
 
 static string TypeName(uint type) =>
     type == LiveSyncNET.Element.TypeMesh ? "mesh" :
