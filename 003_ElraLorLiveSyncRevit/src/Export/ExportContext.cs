@@ -53,10 +53,7 @@ public class ExportContext : IExportContext
         {
             // A material that left the cache after an edit is exported again for the cached meshes.
             foreach (var material in cached.Content.Select(c => c.Material).Where(m => !CachedMaterials.ContainsKey(m)).ToList())
-            {
-                var (materialId, data) = materialExporter.Export(document, new ElementId(material.Id));
-                CachedMaterials.TryAdd(materialId, data);
-            }
+                ExportMaterial(new ElementId(material.Id));
             root.Children[id] = cached;
             return RenderNodeAction.Skip;
         }
@@ -79,11 +76,13 @@ public class ExportContext : IExportContext
         current = null;
     }
 
-    public void OnMaterial(MaterialNode node)
+    public void OnMaterial(MaterialNode node) => currentMaterial = ExportMaterial(node.MaterialId);
+
+    private SceneMaterialId ExportMaterial(ElementId materialId)
     {
-        var (id, data) = materialExporter.Export(document, node.MaterialId);
+        var (id, data) = materialExporter.Export(document, materialId);
         CachedMaterials.TryAdd(id, data);
-        currentMaterial = id;
+        return id;
     }
 
     public void OnPolymesh(PolymeshTopology node)
