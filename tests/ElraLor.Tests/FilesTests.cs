@@ -16,6 +16,11 @@ public class FilesTests
             Assert.Equal(new[] { "first", "second" }, file.ReadAllLines());
             Assert.Equal("first\r\nsecond\n", file.ReadAllText());
             Assert.Equal(14, file.ReadAllBytes().Length);
+            // The file info keeps the length it read first; the bytes follow the file as it is now.
+            File.WriteAllText(path, "x");
+            Assert.Equal("x"u8.ToArray(), file.ReadAllBytes());
+            File.WriteAllText(path, new string('x', 20));
+            Assert.Equal(20, file.ReadAllBytes().Length);
         }
         finally
         {

@@ -29,5 +29,9 @@ public class LiveSyncNetTests
         using var view = new AnimatedNodeBufferView(global::LiveSync.Handles.New<global::LiveSync.AnimatedBoneBufferView>(keys));
         Assert.Equal(new[] { 1, 5 }, view.Select(key => key.Time));
         Assert.Empty(new AnimatedNodeBufferView());
+
+        // An enumerator disposed twice, by hand and then by a using block, deletes its iterator once.
+        using (var bones = new AnimationDataBufferView().GetEnumerator())
+            bones.Dispose();
     }
 }

@@ -6,7 +6,7 @@ public static class FileInfoExtensions {
     public static byte[] ReadAllBytes(this IFileInfo file) {
         // The buffer sized from Length only sets the initial capacity; ToArray copies out just
         // what was written.
-        using (var memoryStream = new MemoryStream(new byte[file.Length])) {
+        using (var memoryStream = new MemoryStream((int)file.Length)) {
             using (var stream = file.CreateReadStream()) {
                 stream.CopyTo(memoryStream);
                 return memoryStream.ToArray();

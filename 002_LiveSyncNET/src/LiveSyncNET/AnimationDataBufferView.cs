@@ -71,9 +71,11 @@ namespace LiveSyncNET
 
             private void DisposeUnmanaged(ref Enumerator ref_source)
             {
-                // Delete the iterator
+                // Delete the iterator; nulled so a second Dispose deletes nothing
 
-                current_iterator->delete();
+                if (current_iterator != null)
+                    current_iterator->delete();
+                current_iterator = null;
                 GC.KeepAlive(this);
             }
 
