@@ -170,8 +170,8 @@ public class LorderoApplication : IExternalApplication
     /// </summary>
     void ConfigureServices(IServiceCollection collection)
     {
-        // ConfigureServicesDebug and ConfigureLoggingDebug are never called here, so those
-        // registrations never apply.
+        ConfigureServicesDebug(collection);
+        ConfigureLoggingDebug(collection);
         ConfigureLoggingRelease(collection);
 
         collection.AddSingleton<ExceptionLogger>();

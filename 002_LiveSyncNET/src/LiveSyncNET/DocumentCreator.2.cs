@@ -24,19 +24,19 @@ public sealed partial class DocumentCreator {
    [return: MarshalAs(UnmanagedType.U1)]
       public static bool RequestCloseAll( DocumentType type, ActAppType target_app )
    {
-      bool tmp = Module1.IsDocumentTypeSupported( (LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app );
+      bool tmp = LiveSync.DocumentCreator.request_close_all( (LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app );
       return tmp;
    }
    [return: MarshalAs(UnmanagedType.U1)]
       public static bool RequestCloseAll( DocumentType type )
    {
-      bool tmp = Module1.IsDocumentTypeSupported( (LiveSync.DocumentType)type,  LiveSync.ActApp.ActAppType.All);
+      bool tmp = LiveSync.DocumentCreator.request_close_all( (LiveSync.DocumentType)type,  LiveSync.ActApp.ActAppType.All);
       return tmp;
    }
    [return: MarshalAs(UnmanagedType.U1)]
       public static bool RequestCloseAll()
    {
-      bool tmp = Module1.IsDocumentTypeSupported( LiveSync.DocumentType.All,  LiveSync.ActApp.ActAppType.All);
+      bool tmp = LiveSync.DocumentCreator.request_close_all( LiveSync.DocumentType.All,  LiveSync.ActApp.ActAppType.All);
       return tmp;
    }
 }
