@@ -13,6 +13,8 @@ using Autodesk.Revit.UI.Events;
 using Autodesk.Windows;
 using LiveSyncNET;
 using ElraLor.LiveSync.Revit.Properties;
+using Windows.Win32;
+using Windows.Win32.Graphics.Gdi;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using RibbonPanel = Autodesk.Revit.UI.RibbonPanel;
@@ -258,24 +260,27 @@ public class RevitLiveUi : IRevitLiveUi
 		var largeIconBitmap = GetIconFor(iconType);
 		if (largeIconBitmap != null)
 		{
-			// GetHbitmap creates a new GDI bitmap on each call and the handle is passed straight
-			// in without being kept, so every icon refresh (state change or theme switch)
-			// allocates another one.
+			// GetHbitmap creates a new GDI bitmap on each call; the image copies its pixels, so
+			// the bitmap is deleted right after and an icon refresh keeps no GDI handle.
+			var largeIconHandle = largeIconBitmap.GetHbitmap();
 			button.LargeImage = Imaging.CreateBitmapSourceFromHBitmap(
-				largeIconBitmap.GetHbitmap(),
+				largeIconHandle,
 				IntPtr.Zero,
 				System.Windows.Int32Rect.Empty,
 				BitmapSizeOptions.FromEmptyOptions());
+			PInvoke.DeleteObject(new HGDIOBJ(largeIconHandle));
 		}
 
 		var smallIconBitmap = GetSmallIconFor(iconType);
 		if (smallIconBitmap != null)
 		{
+			var smallIconHandle = smallIconBitmap.GetHbitmap();
 			button.Image = Imaging.CreateBitmapSourceFromHBitmap(
-				smallIconBitmap.GetHbitmap(),
+				smallIconHandle,
 				IntPtr.Zero,
 				System.Windows.Int32Rect.Empty,
 				BitmapSizeOptions.FromEmptyOptions());
+			PInvoke.DeleteObject(new HGDIOBJ(smallIconHandle));
 		}
 	}
 
@@ -653,7 +658,7 @@ public class RevitLiveUi : IRevitLiveUi
 		return iconType switch
 		{
 			IconType.AboutLiveSync => Resources.AboutLiveSync_Small,
-			IconType.AboutView => Resources.AboutLorderoView,
+			IconType.AboutView => Resources.AboutLorderoView_Small,
 			_ => null
 		};
 	}

@@ -2,12 +2,14 @@
  * Stand-in for the Win32 calls that the add-in makes (see README); the generator package that
  * would make them is not served here. There is no window system or console API on this machine:
  * windows are entries in this process's table (class, text and parent; nothing is drawn), which
- * the host stand-in fills with its main window and status bar, and console modes can't be read.
+ * the host stand-in fills with its main window and status bar, console modes can't be read and
+ * there are no GDI objects to delete.
  * HashData hashes for real.
  */
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
 using Windows.Win32.Foundation;
+using Windows.Win32.Graphics.Gdi;
 using Windows.Win32.System.Console;
 
 namespace Windows.Win32.Foundation
@@ -39,6 +41,15 @@ namespace Windows.Win32.System.Console
 {
 	public enum STD_HANDLE : uint { STD_INPUT_HANDLE = unchecked((uint)-10), STD_OUTPUT_HANDLE = unchecked((uint)-11), STD_ERROR_HANDLE = unchecked((uint)-12) }
 	[Flags] public enum CONSOLE_MODE : uint { ENABLE_PROCESSED_INPUT = 1, ENABLE_LINE_INPUT = 2, ENABLE_ECHO_INPUT = 4 }
+}
+
+namespace Windows.Win32.Graphics.Gdi
+{
+	public readonly struct HGDIOBJ
+	{
+		public readonly nint Value;
+		public HGDIOBJ(nint value) { Value = value; }
+	}
 }
 
 namespace Windows.Win32
@@ -108,5 +119,8 @@ namespace Windows.Win32
 		}
 
 		public static BOOL SetConsoleMode(SafeHandle handle, CONSOLE_MODE mode) => new(false);
+
+		/// <summary>No GDI object is made here, so there is none to delete.</summary>
+		public static BOOL DeleteObject(HGDIOBJ ho) => new(false);
 	}
 }

@@ -42,7 +42,8 @@ public class ApiDispatcher : IApiDispatcher, IExternalEventHandler
                 if (raiseResult != ExternalEventRequest.Accepted)
                 {
                     // On failure nothing is queued, and the caller gets an exception instead of a
-                    // task.
+                    // task; the cancellation callback is released with it.
+                    cancellation.Dispose();
                     throw new InvalidOperationException($"Failed to raise external event: {raiseResult}");
                 }
 
