@@ -51,7 +51,7 @@ namespace ElraLor.LiveSync.Revit
 			};
 			application.ControlledApplication.DocumentCreated += delegate(object sender, DocumentCreatedEventArgs args)
 			{
-				Log(DescribeEvent(args) + ": " + args.Document.Title);
+				Log(DescribeEvent(args) + ": " + args.Document?.Title);
 			};
 			application.ControlledApplication.DocumentOpening += delegate(object sender, DocumentOpeningEventArgs args)
 			{
@@ -59,7 +59,7 @@ namespace ElraLor.LiveSync.Revit
 			};
 			application.ControlledApplication.DocumentOpened += delegate(object sender, DocumentOpenedEventArgs args)
 			{
-				Log(DescribeEvent(args) + ": " + args.Document.Title);
+				Log(DescribeEvent(args) + ": " + args.Document?.Title);
 			};
 			application.ControlledApplication.DocumentSaving += delegate(object sender, DocumentSavingEventArgs args)
 			{
@@ -169,8 +169,8 @@ namespace ElraLor.LiveSync.Revit
 		}
 
 		/// <summary>
-		/// These are ANSI SGR foreground codes. The Dark* colours map to the normal range 30 to 37,
-		/// and the bright colours map to 90 to 97.
+		/// These are ANSI SGR foreground codes. Gray and the Dark* colours but DarkGray map to the
+		/// normal range 30 to 37, and DarkGray and the bright colours map to 90 to 97.
 		/// </summary>
 		private static int? ColorCode(ConsoleColor color)
 		{
@@ -183,8 +183,8 @@ namespace ElraLor.LiveSync.Revit
 				ConsoleColor.DarkBlue => 34, 
 				ConsoleColor.DarkMagenta => 35, 
 				ConsoleColor.DarkCyan => 36, 
-				ConsoleColor.DarkGray => 37, 
-				ConsoleColor.Gray => 90, 
+				ConsoleColor.DarkGray => 90, 
+				ConsoleColor.Gray => 37, 
 				ConsoleColor.Red => 91, 
 				ConsoleColor.Green => 92, 
 				ConsoleColor.Yellow => 93, 

@@ -38,12 +38,12 @@ public class EventLogger
         ap.ControlledApplication.DocumentCreating += (sender, args) =>
             Log($"{Name (args)}: {args.DocumentType} {args.Template}");
         ap.ControlledApplication.DocumentCreated += (sender, args) =>
-            Log(Name (args) + ": " + args.Document.Title);
+            Log(Name (args) + ": " + args.Document?.Title);
 
         ap.ControlledApplication.DocumentOpening += (sender, args) =>
             Log($"{Name (args)}: {args.DocumentType} {args.PathName}");
         ap.ControlledApplication.DocumentOpened += (sender, args) =>
-            Log(Name (args) + ": " + args.Document.Title);
+            Log(Name (args) + ": " + args.Document?.Title);
 
         ap.ControlledApplication.DocumentSaving += (sender, args) =>
             Log(Name (args) + ": " + args.Document.Title);
@@ -132,8 +132,8 @@ public class EventLogger
         ConsoleColor.DarkBlue => 34,
         ConsoleColor.DarkMagenta => 35,
         ConsoleColor.DarkCyan => 36,
-        ConsoleColor.DarkGray => 37,
-        ConsoleColor.Gray => 90,
+        ConsoleColor.DarkGray => 90,
+        ConsoleColor.Gray => 37,
         ConsoleColor.Red => 91,
         ConsoleColor.Green => 92,
         ConsoleColor.Yellow => 93,

@@ -107,6 +107,14 @@ public class RulesTests
     }
 
     [Fact]
+    public void EventLoggerLogsAnOpeningThatFailedWithoutADocument()
+    {
+        var controlled = new UIControlledApplication(new ControlledApplication());
+        new EventLogger(controlled, Microsoft.Extensions.Logging.Abstractions.NullLogger<EventLogger>.Instance).StartLogging();
+        controlled.ControlledApplication.Raise(new Autodesk.Revit.DB.Events.DocumentOpenedEventArgs { Status = Autodesk.Revit.DB.Events.RevitAPIEventStatus.Failed });
+    }
+
+    [Fact]
     public void FireAndForgetReportsOnlyFaults()
     {
         var reported = new List<Exception>();

@@ -160,8 +160,8 @@ public class ColladaExport
     }
 
     /// <summary>
-    /// Renders a 128-pixel PNG of the view through a temp file. The temp file is deleted after a
-    /// successful read or after any exception.
+    /// Renders a 128-pixel PNG of the view through a temp file. The empty temp file is deleted
+    /// once the image is exported, and the image after a successful read or after any exception.
     /// </summary>
     private byte[]? GenerateThumbnail(Document document, Autodesk.Revit.DB.Element view)
     {
@@ -183,6 +183,8 @@ public class ColladaExport
             };
             options.SetViewsAndSheets([view.Id]);
             document.ExportImage(options);
+            // The empty temp file only lends its name to the image, so it goes now.
+            fileProvider.GetFileInfo(fullFileName).Delete();
             // The image export does not write to the given path. It appends the view's file name
             // and ".png" to it, so the real output path is rebuilt here before reading.
             fullFileName = Path.Combine(Path.GetDirectoryName(fullFileName) ?? string.Empty,
