@@ -3,8 +3,7 @@
  * would make them is not served here. There is no window system or console API on this machine:
  * windows are entries in this process's table (class, text and parent; nothing is drawn), which
  * the host stand-in fills with its main window and status bar, console modes can't be read and
- * there are no GDI objects to delete.
- * HashData hashes for real.
+ * there are no GDI objects to delete. HashData hashes for real.
  */
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
