@@ -47,7 +47,7 @@ public class AddInTests(HostRun run) : IClassFixture<HostRun>
     public void TheHostStartsTheWrapperNamedInTheManifestFromTheAddInsOutputFolder()
     {
         string Output(string project) => AppContext.BaseDirectory.Replace(Path.Combine("tests", "ElraLor.Tests"), project);
-        var start = new ProcessStartInfo("dotnet", [Path.Combine(Output(Path.Combine("tests", "AddInHost")), "AddInHost.dll"), Path.Combine(Output("006_ElraLorLiveSyncRevit"), "ElraLorLiveSyncRevit.addin")]) { RedirectStandardOutput = true };
+        var start = new ProcessStartInfo("dotnet", [Path.Combine(Output(Path.Combine("tests", "AddInHost")), "AddInHost.dll"), Path.Combine(Output(Path.Combine("src", "ElraLor.LiveSync.Revit")), "ElraLorLiveSyncRevit.addin")]) { RedirectStandardOutput = true };
         using var host = Process.Start(start)!;
         var output = host.StandardOutput.ReadToEnd();
         host.WaitForExit();
