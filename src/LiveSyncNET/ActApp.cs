@@ -35,7 +35,7 @@ namespace LiveSyncNET
             {
                 // The handle must match the one used at registration; 0 pairs with the overloads
                 // that registered without a window.
-                return Module1.UnregisterApplication(hwnd);
+                return LiveSyncNative.UnregisterApplication(hwnd);
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
@@ -49,31 +49,31 @@ namespace LiveSyncNET
         {
             // The enum is cast straight to the native type, so both enums must keep the same
             // numeric values.
-            return Module1.IsActAppFeatureEnabled((LiveSync.ActApp.ActAppFeatures)(features), (uint)(process_id));
+            return LiveSyncNative.IsActAppFeatureEnabled((LiveSync.ActApp.ActAppFeatures)(features), (uint)(process_id));
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetAppFeatures(ActAppFeatures features)
         {
             // A process id of 0 is passed when none is given, and the native side reads it that
             // way.
-            return Module1.IsActAppFeatureEnabled((LiveSync.ActApp.ActAppFeatures)(features), 0);
+            return LiveSyncNative.IsActAppFeatureEnabled((LiveSync.ActApp.ActAppFeatures)(features), 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool AddAppFeatures(ActAppFeatures features_to_add, int process_id)
         {
             // A negative process id wraps when cast to uint, for example -1 becomes 4294967295.
-            return Module1.IsFeatureAvailable((LiveSync.ActApp.ActAppFeatures)(features_to_add), (uint)(process_id));
+            return LiveSyncNative.IsFeatureAvailable((LiveSync.ActApp.ActAppFeatures)(features_to_add), (uint)(process_id));
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool AddAppFeatures(ActAppFeatures features_to_add)
         {
-            return Module1.IsFeatureAvailable((LiveSync.ActApp.ActAppFeatures)(features_to_add), 0);
+            return LiveSyncNative.IsFeatureAvailable((LiveSync.ActApp.ActAppFeatures)(features_to_add), 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool RemoveAppFeatures(ActAppFeatures features_to_remove, int process_id)
         {
             // The cast to uint wraps a negative process id here as well.
-            return Module1.IsActAppFeatureSet((LiveSync.ActApp.ActAppFeatures)(features_to_remove), (uint)(process_id));
+            return LiveSyncNative.IsActAppFeatureSet((LiveSync.ActApp.ActAppFeatures)(features_to_remove), (uint)(process_id));
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool RemoveAppFeatures(ActAppFeatures features_to_remove)
@@ -134,7 +134,7 @@ namespace LiveSyncNET
         {
             // The native value is cast without a range check, so it may not match any named
             // DocumentType member.
-            return (DocumentType)(Module1.GetDefaultDocumentType());
+            return (DocumentType)(LiveSyncNative.GetDefaultDocumentType());
         }
         /// <summary>
         /// Sends a notification to all registered apps
@@ -147,7 +147,7 @@ namespace LiveSyncNET
         {
             // Passing true asks the native side to rebuild its window list before sending; the
             // count it returns is passed back unchanged.
-            return Module1.SendNotification((LiveSync.ActApp.Notification)(notification_id), notification_data, reload_windows_list);
+            return LiveSyncNative.SendNotification((LiveSync.ActApp.Notification)(notification_id), notification_data, reload_windows_list);
         }
         /// <summary>
         /// Sends a notification to all registered apps
@@ -180,7 +180,7 @@ namespace LiveSyncNET
                     LiveSync.ActApp.ActAppInfo* app_info = act_app.app_info;
                     if (app_info != null)
                     {
-                        return Module1.PostAppNotification(app_info, (LiveSync.ActApp.Notification)(notification_id), notification_data);
+                        return LiveSyncNative.PostAppNotification(app_info, (LiveSync.ActApp.Notification)(notification_id), notification_data);
                     }
                 }
 
@@ -200,7 +200,7 @@ namespace LiveSyncNET
 
             // The window handle is passed through unchecked; an unknown handle is left to the
             // native side to handle.
-            return Module1.PostAppNotification(app_hwnd, (LiveSync.ActApp.Notification)(notification_id), notification_data);
+            return LiveSyncNative.PostAppNotification(app_hwnd, (LiveSync.ActApp.Notification)(notification_id), notification_data);
         }
         /// <summary>
         /// Sends a notification to single app, identified by its AppInfo instance.
@@ -220,7 +220,7 @@ namespace LiveSyncNET
                     LiveSync.ActApp.ActAppInfo* app_info = act_app.app_info;
                     if (app_info != null)
                     {
-                        return Module1.SendAppNotification(app_info, (LiveSync.ActApp.Notification)(notification_id), notification_data);
+                        return LiveSyncNative.SendAppNotification(app_info, (LiveSync.ActApp.Notification)(notification_id), notification_data);
                     }
                 }
 
@@ -237,7 +237,7 @@ namespace LiveSyncNET
         public static unsafe long SendAppNotify(ulong app_hwnd, Notification notification_id, ulong notification_data)
         {
             // Returns the 64-bit result of the native send unchanged.
-            return Module1.SendAppNotification(app_hwnd, (LiveSync.ActApp.Notification)(notification_id), notification_data);
+            return LiveSyncNative.SendAppNotification(app_hwnd, (LiveSync.ActApp.Notification)(notification_id), notification_data);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace LiveSyncNET {
       private void ReleaseAppInfo()
       {
          // Frees the block, then nulls the pointer so a second Dispose does nothing.
-         if (app_info != null) { Module1.@delete((void*)app_info, 1592); }
+         if (app_info != null) { LiveSyncNative.@delete((void*)app_info, 1592); }
          app_info = null;
       }
 

@@ -18,7 +18,7 @@ public unsafe partial class Asset : IDisposable {
 
    public void ClearProperties()
    {
-      if(live_properties != null) { Module1.ResetProperties(live_properties); }
+      if(live_properties != null) { LiveSyncNative.ResetProperties(live_properties); }
       GC.KeepAlive(this);
    }
 

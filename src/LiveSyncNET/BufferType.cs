@@ -1,7 +1,7 @@
 /*
  * Wraps a native buffer type descriptor. Each constructor allocates native storage with
- * Module1.@new and initializes it through Module1.bzb, either from a MeshBufferSemantic or from a
- * raw UInt64. The explicit conversion reads the value back through Module1.bzc, and Dispose
+ * LiveSyncNative.@new and initializes it through LiveSyncNative.bzb, either from a MeshBufferSemantic or from a
+ * raw UInt64. The explicit conversion reads the value back through LiveSyncNative.bzc, and Dispose
  * deletes the storage. A null allocation leaves live_type null, which the conversion and Dispose
  * both accept.
  */
@@ -27,7 +27,7 @@ namespace LiveSyncNET
 		public unsafe BufferType(MeshBufferSemantic buffer_semantic)
 		{
 			live_type = null;
-			LiveSync.BufferType* to_delete = (LiveSync.BufferType*)Module1.@new(8);
+			LiveSync.BufferType* to_delete = (LiveSync.BufferType*)LiveSyncNative.@new(8);
 			LiveSync.BufferType* return_value;
 			bool should_delete = false;
 			// should_delete becomes true only after bzb returns, so the finally deletes the new
@@ -38,7 +38,7 @@ namespace LiveSyncNET
 				{
 					// The semantic is cast to the native enum, so its numeric values must match
 					// the native ones.
-					return_value = Module1.bzb(to_delete, (LiveSync.MeshBufferSemantic)buffer_semantic);
+					return_value = LiveSyncNative.bzb(to_delete, (LiveSync.MeshBufferSemantic)buffer_semantic);
 					should_delete = true;
 				}
 				else
@@ -52,7 +52,7 @@ namespace LiveSyncNET
 			{
 				if (!should_delete)
 				{
-					Module1.delete(to_delete, 8);
+					LiveSyncNative.delete(to_delete, 8);
 				}
 			}
 			live_type = return_value;
@@ -60,14 +60,14 @@ namespace LiveSyncNET
 		public unsafe BufferType(UInt64 type)
 		{
 			live_type = null;
-			LiveSync.BufferType* to_delete = (LiveSync.BufferType*)Module1.@new(8);
+			LiveSync.BufferType* to_delete = (LiveSync.BufferType*)LiveSyncNative.@new(8);
 			LiveSync.BufferType* return_value;
 			bool should_delete = false;
 			try
 			{
 				if (to_delete != null)
 				{
-					return_value = Module1.bzb(to_delete, type);
+					return_value = LiveSyncNative.bzb(to_delete, type);
 					should_delete = true;
 				}
 				else
@@ -80,7 +80,7 @@ namespace LiveSyncNET
 			{
 				if (!should_delete)
 				{
-					Module1.delete(to_delete, 8);
+					LiveSyncNative.delete(to_delete, 8);
 				}
 			}
 			live_type = return_value;
@@ -92,7 +92,7 @@ namespace LiveSyncNET
 			if (live_type != null)
 			{
 				var pointer_to_delete = live_type;
-				Module1.delete(pointer_to_delete, 8);
+				LiveSyncNative.delete(pointer_to_delete, 8);
 			}
 			live_type = null;
 		}
@@ -105,7 +105,7 @@ namespace LiveSyncNET
 				var other_live_type = type.live_type;
 				if (other_live_type != null)
 				{
-					return Module1.bzc(other_live_type);
+					return LiveSyncNative.bzc(other_live_type);
 				}
 			}
 			return 0;

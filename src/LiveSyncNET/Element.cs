@@ -1,7 +1,7 @@
 /*
  * Wraps a native element pointer and exposes its type, version, dirty value, status and hash as
  * read-only properties, each of which falls back to zero, or to ElementStatus.Uninitialized, when
- * the pointer is null. The static Type properties return the element type codes held in Module1,
+ * the pointer is null. The static Type properties return the element type codes held in LiveSyncNative,
  * for comparison against an element's Type. PredicateHelper holds a predicate delegate through a
  * GCHandle, which keeps the delegate reachable until Dispose frees the handle.
  */
@@ -80,83 +80,83 @@ namespace LiveSyncNET
 			}
 		}
 		/// <summary>
-		/// Each access reads the Module1 field afresh rather than caching the value.
+		/// Each access reads the LiveSyncNative field afresh rather than caching the value.
 		/// </summary>
 		public static uint TypeAnimation
 		{
 			get
 			{
-				return Module1.agv;
+				return LiveSyncNative.agv;
 			}
 		}
 		public static uint TypeCamera
 		{
 			get
 			{
-				return Module1.agt;
+				return LiveSyncNative.agt;
 			}
 		}
 		public static uint TypeEnvironment
 		{
 			get
 			{
-				return Module1.ago;
+				return LiveSyncNative.ago;
 			}
 		}
 		public static uint TypeHeader
 		{
 			get
 			{
-				return Module1.ags;
+				return LiveSyncNative.ags;
 			}
 		}
 		public static uint TypeHierarchy
 		{
 			get
 			{
-				return Module1.agu;
+				return LiveSyncNative.agu;
 			}
 		}
 		public static uint TypeLight
 		{
 			get
 			{
-				return Module1.agr;
+				return LiveSyncNative.agr;
 			}
 		}
 		public static uint TypeMaterial
 		{
 			get
 			{
-				return Module1.agw;
+				return LiveSyncNative.agw;
 			}
 		}
 		public static uint TypeMesh
 		{
 			get
 			{
-				return Module1.agn;
+				return LiveSyncNative.agn;
 			}
 		}
 		public static uint TypeStats
 		{
 			get
 			{
-				return Module1.agq;
+				return LiveSyncNative.agq;
 			}
 		}
 		public static uint TypeTexture
 		{
 			get
 			{
-				return Module1.agm;
+				return LiveSyncNative.agm;
 			}
 		}
 		public static uint TypeView
 		{
 			get
 			{
-				return Module1.agp;
+				return LiveSyncNative.agp;
 			}
 		}
 		/// <summary>

@@ -77,7 +77,7 @@ namespace LiveSyncNET
 			if(node != null)
 			{
 				var pointer_to_delete = node;
-				Module1.delete(pointer_to_delete, 1128);
+				LiveSyncNative.delete(pointer_to_delete, 1128);
 			}
 			node = null;
 		}
@@ -138,7 +138,7 @@ namespace LiveSyncNET
 				// so later calls see no buffer.
 				source->reset();
 				var pointer_to_delete = source;
-				Module1.delete(pointer_to_delete, 32);
+				LiveSyncNative.delete(pointer_to_delete, 32);
 				source = null;
 			}
 			GC.KeepAlive(this);

@@ -19,7 +19,7 @@ public sealed unsafe partial class HierarchyBufferView : IEnumerable<HierarchyNo
    {
       // The block's contents are destroyed before its 32 bytes are freed. Reversing these two
       // calls would touch freed memory.
-      if (source != null) { Module1.DestroyNativeBlock(source); Module1.@delete((void*)source, 32); }
+      if (source != null) { LiveSyncNative.DestroyNativeBlock(source); LiveSyncNative.@delete((void*)source, 32); }
       source = null;
       GC.KeepAlive(this);
    }

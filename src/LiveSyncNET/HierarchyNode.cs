@@ -22,7 +22,7 @@ public sealed unsafe class HierarchyNode : IDisposable {
    /// </summary>
    private void ReleaseNode()
    {
-      if(node != null) { Module1.@delete((void*)node, 1128); }
+      if(node != null) { LiveSyncNative.@delete((void*)node, 1128); }
       node = null;
    }
 
@@ -31,7 +31,7 @@ public sealed unsafe class HierarchyNode : IDisposable {
       [ return : MarshalAs( UnmanagedType.U1 )]
       get
       {
-         bool tmp = (node != null) ? (bool)Module1.HierarchyNodeIsValid(node) : (bool)false;
+         bool tmp = (node != null) ? (bool)LiveSyncNative.HierarchyNodeIsValid(node) : (bool)false;
          // Keeps this object reachable until the native call returns, so a finalizer cannot run
          // mid-call.
          GC.KeepAlive(this);
@@ -43,7 +43,7 @@ public sealed unsafe class HierarchyNode : IDisposable {
       [ return : MarshalAs( UnmanagedType.U1 )]
       get
       {
-         bool tmp = (node != null) ? (bool)Module1.HierarchyNodeIsEmpty(node) : (bool)false;
+         bool tmp = (node != null) ? (bool)LiveSyncNative.HierarchyNodeIsEmpty(node) : (bool)false;
          GC.KeepAlive(this);
          return tmp;
       }
@@ -51,7 +51,7 @@ public sealed unsafe class HierarchyNode : IDisposable {
 
    public void ComputeHash()
    {
-      if(node != null) { Module1.GetHierarchyNodeId(node); }
+      if(node != null) { LiveSyncNative.GetHierarchyNodeId(node); }
       GC.KeepAlive(this);
    }
 

@@ -83,7 +83,7 @@ namespace LiveSyncNET
                 {
                     // Reads the level from the first int of the native logger instance, so this
                     // depends on that field staying first in the layout.
-                    return (LoggerLevel)(uint)(*(int*)Module1.GetLoggerInstance());
+                    return (LoggerLevel)(uint)(*(int*)LiveSyncNative.GetLoggerInstance());
                 }
             }
             set
@@ -92,7 +92,7 @@ namespace LiveSyncNET
                 {
                     // The managed and native level enums must keep the same numeric values for
                     // this cast to work.
-                    Module1.SetLoggerLevel(Module1.GetLoggerInstance(), (LiveSync.LoggerLevel)value);
+                    LiveSyncNative.SetLoggerLevel(LiveSyncNative.GetLoggerInstance(), (LiveSync.LoggerLevel)value);
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace LiveSyncNET
 	public static partial class ActApp
 	{
 		public static bool RegisterApp(ActAppType type, ActAppVariant variant, ActAppRole role, System.Version version, ulong hwnd, ulong process_id) =>
-			Module1.RegisterApplication((LiveSync.ActApp.ActAppType)type, (int)variant, (int)role, version, hwnd, (uint)process_id);
+			LiveSyncNative.RegisterApplication((LiveSync.ActApp.ActAppType)type, (int)variant, (int)role, version, hwnd, (uint)process_id);
 
 		public static List<ActAppInfo> GetActiveApps(ActAppInfo.PredicateDelegate predicate, bool reload_windows_list) => ListApps(false, predicate);
 
@@ -23,7 +23,7 @@ namespace LiveSyncNET
 		private static unsafe List<ActAppInfo> ListApps(bool installed, ActAppInfo.PredicateDelegate predicate)
 		{
 			var apps = new List<ActAppInfo>();
-			foreach (IntPtr block in Module1.ListApps(installed))
+			foreach (IntPtr block in LiveSyncNative.ListApps(installed))
 			{
 				var app = new ActAppInfo { app_info = (LiveSync.ActApp.ActAppInfo*)block };
 				if (predicate == null || predicate(ref app))
@@ -50,25 +50,25 @@ namespace LiveSyncNET
 		/// <summary>Returns null when the native layer refuses the document.</summary>
 		public static unsafe DocumentWriter CreateDocument(string name, DocumentType type, ActAppType target_app, ulong capacity)
 		{
-			var writer = Module1.CreateDocument(name, (LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app, capacity);
+			var writer = LiveSyncNative.CreateDocument(name, (LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app, capacity);
 			return writer != null ? new DocumentWriter { document_writer = writer } : null;
 		}
 
-		public static bool DeleteDocument(Guid id) => Module1.DeleteDocument(id);
+		public static bool DeleteDocument(Guid id) => LiveSyncNative.DeleteDocument(id);
 	}
 
 	public sealed partial class DocumentOpener
 	{
-		public static unsafe DocumentReader OpenDocument(Guid id) => Wrap(Module1.OpenDocument(id));
+		public static unsafe DocumentReader OpenDocument(Guid id) => Wrap(LiveSyncNative.OpenDocument(id));
 
 		public static unsafe DocumentReader OpenDocument(string name, DocumentType type, ActAppType target_app) =>
-			Wrap(Module1.OpenDocument(name, (LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app));
+			Wrap(LiveSyncNative.OpenDocument(name, (LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app));
 
 		public static IList<string> GetDocuments(DocumentType type, ActAppType target_app) =>
-			Module1.ListDocuments((LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app).Select(d => d.Name).ToList();
+			LiveSyncNative.ListDocuments((LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app).Select(d => d.Name).ToList();
 
 		public static IList<Guid> GetDocumentIds(DocumentType type, ActAppType target_app) =>
-			Module1.ListDocuments((LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app).Select(d => d.Id).ToList();
+			LiveSyncNative.ListDocuments((LiveSync.DocumentType)type, (LiveSync.ActApp.ActAppType)target_app).Select(d => d.Id).ToList();
 
 		private static unsafe DocumentReader Wrap(LiveSync.DocumentReader* reader) => reader != null ? new DocumentReader { document_reader = reader } : null;
 	}
@@ -157,7 +157,7 @@ namespace LiveSyncNET
 	public sealed partial class BufferManager
 	{
 		public static unsafe Guid CreateAndOpenBuffer(BufferType buffer_type, UInt64 data_size_in_bytes, UInt64 info_size_in_bytes, Guid id) =>
-			Module1.CreateAndOpenBuffer((UInt64)buffer_type, data_size_in_bytes, info_size_in_bytes, id);
+			LiveSyncNative.CreateAndOpenBuffer((UInt64)buffer_type, data_size_in_bytes, info_size_in_bytes, id);
 	}
 
 	public static partial class Logger
@@ -170,7 +170,7 @@ namespace LiveSyncNET
 			{
 				helper?.Dispose();
 				helper = value != null ? new LoggerConsoleHelper(value) : null;
-				Module1.LoggerConsoleHandler = value != null ? (level, message) => value((LoggerLevel)level, message) : null;
+				LiveSyncNative.LoggerConsoleHandler = value != null ? (level, message) => value((LoggerLevel)level, message) : null;
 			}
 		}
 	}
@@ -236,7 +236,7 @@ namespace LiveSyncNET
 		private void DisposeUnmanaged(ref Properties ref_source)
 		{
 			if (ref_source.live_properties != null)
-				Module1.ResetProperties(ref_source.live_properties);
+				LiveSyncNative.ResetProperties(ref_source.live_properties);
 			ref_source.live_properties = null;
 		}
 	}
@@ -251,7 +251,7 @@ namespace LiveSyncNET
 		private void ReleaseNative()
 		{
 			if (ptr_asset != null)
-				Module1.asb((std.NativeObject*)ptr_asset);
+				LiveSyncNative.asb((std.NativeObject*)ptr_asset);
 			ptr_asset = null;
 			live_asset = null;
 			live_properties = null;
@@ -265,7 +265,7 @@ namespace LiveSyncNET.Collada
 	{
 		public ColladaSettings()
 		{
-			settings = Module1.NewColladaSettings();
+			settings = LiveSyncNative.NewColladaSettings();
 		}
 
 		private LiveSync.Collada.Settings Data => settings->Data;
@@ -286,9 +286,9 @@ namespace LiveSyncNET.Collada
 	public sealed partial class ColladaExporter
 	{
 		public static unsafe bool SaveAsCollada(ColladaSettings settings, DocumentReader reader) =>
-			settings != null && reader != null && Module1.SaveAsCollada(settings.settings, reader.document_reader);
+			settings != null && reader != null && LiveSyncNative.SaveAsCollada(settings.settings, reader.document_reader);
 
 		public static string DialogSaveAsCollada(string model_file_name, string initial_folder, IntPtr parent_hwnd) =>
-			Module1.DialogSaveAsCollada(model_file_name, initial_folder, parent_hwnd);
+			LiveSyncNative.DialogSaveAsCollada(model_file_name, initial_folder, parent_hwnd);
 	}
 }

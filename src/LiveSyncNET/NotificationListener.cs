@@ -87,7 +87,7 @@ namespace LiveSyncNET
             {
                 unsafe
                 {
-                    Module1.DestroyWindow((HWND__*)value.ToPointer());
+                    LiveSyncNative.DestroyWindow((HWND__*)value.ToPointer());
                 }
 
             }
@@ -97,14 +97,14 @@ namespace LiveSyncNET
                 unsafe
                 {
                     // Returns the native handle directly as an IntPtr; zero means no window.
-                    return (IntPtr)(void*)Module1.MainWindowHandle;
+                    return (IntPtr)(void*)LiveSyncNative.MainWindowHandle;
                 }
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool RemoveAll()
         {
-            return Module1.IsDefaultState();
+            return LiveSyncNative.IsDefaultState();
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -114,7 +114,7 @@ namespace LiveSyncNET
             )
         {
             // Both ids go to the native side unchanged, and its boolean result is returned as is.
-            return Module1.CompareGuidPair(notification_id, notification_data);
+            return LiveSyncNative.CompareGuidPair(notification_id, notification_data);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace LiveSync
 	}
 }
 
-public static unsafe partial class Module1
+public static unsafe partial class LiveSyncNative
 {
 	private static IEnumerable<LiveSync.ActApp.AppRecord> Active => LiveSync.ActApp.Apps.Where(a => a.Active);
 

@@ -51,10 +51,10 @@ namespace LiveSync.Collada
 		{
 			if (string.IsNullOrEmpty(settings.OutputFileName) || document == null) return false;
 			var elements = document.Elements.Values.OrderBy(e => e.Id).ToList();
-			var meshes = elements.Where(e => e.Type == Module1.agn).ToList();
-			var materials = elements.Where(e => e.Type == Module1.agw).ToList();
-			var lights = settings.ExportLights ? elements.Where(e => e.Type == Module1.agr).ToList() : new();
-			var cameras = elements.Where(e => e.Type == Module1.agt).ToList();
+			var meshes = elements.Where(e => e.Type == LiveSyncNative.agn).ToList();
+			var materials = elements.Where(e => e.Type == LiveSyncNative.agw).ToList();
+			var lights = settings.ExportLights ? elements.Where(e => e.Type == LiveSyncNative.agr).ToList() : new();
+			var cameras = elements.Where(e => e.Type == LiveSyncNative.agt).ToList();
 
 			var effects = new XElement(ns + "library_effects");
 			var libMaterials = new XElement(ns + "library_materials");
@@ -159,7 +159,7 @@ namespace LiveSync.Collada
 	}
 }
 
-public static unsafe partial class Module1
+public static unsafe partial class LiveSyncNative
 {
 	public static LiveSync.Collada.ColladaSettings* NewColladaSettings() => LiveSync.Handles.New<LiveSync.Collada.ColladaSettings>(new LiveSync.Collada.Settings());
 

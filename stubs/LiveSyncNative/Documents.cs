@@ -126,7 +126,7 @@ namespace LiveSync
 	}
 }
 
-public static unsafe partial class Module1
+public static unsafe partial class LiveSyncNative
 {
 	public static LiveSync.BufferType* bzb(LiveSync.BufferType* type, LiveSync.MeshBufferSemantic semantic) { type->value = (ulong)semantic; return type; }
 	public static LiveSync.BufferType* bzb(LiveSync.BufferType* type, ulong value) { type->value = value; return type; }
