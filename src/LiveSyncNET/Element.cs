@@ -86,77 +86,77 @@ namespace LiveSyncNET
 		{
 			get
 			{
-				return LiveSyncNative.agv;
+				return LiveSyncNative.ElementTypeAnimation;
 			}
 		}
 		public static uint TypeCamera
 		{
 			get
 			{
-				return LiveSyncNative.agt;
+				return LiveSyncNative.ElementTypeCamera;
 			}
 		}
 		public static uint TypeEnvironment
 		{
 			get
 			{
-				return LiveSyncNative.ago;
+				return LiveSyncNative.ElementTypeEnvironment;
 			}
 		}
 		public static uint TypeHeader
 		{
 			get
 			{
-				return LiveSyncNative.ags;
+				return LiveSyncNative.ElementTypeHeader;
 			}
 		}
 		public static uint TypeHierarchy
 		{
 			get
 			{
-				return LiveSyncNative.agu;
+				return LiveSyncNative.ElementTypeHierarchy;
 			}
 		}
 		public static uint TypeLight
 		{
 			get
 			{
-				return LiveSyncNative.agr;
+				return LiveSyncNative.ElementTypeLight;
 			}
 		}
 		public static uint TypeMaterial
 		{
 			get
 			{
-				return LiveSyncNative.agw;
+				return LiveSyncNative.ElementTypeMaterial;
 			}
 		}
 		public static uint TypeMesh
 		{
 			get
 			{
-				return LiveSyncNative.agn;
+				return LiveSyncNative.ElementTypeMesh;
 			}
 		}
 		public static uint TypeStats
 		{
 			get
 			{
-				return LiveSyncNative.agq;
+				return LiveSyncNative.ElementTypeStats;
 			}
 		}
 		public static uint TypeTexture
 		{
 			get
 			{
-				return LiveSyncNative.agm;
+				return LiveSyncNative.ElementTypeTexture;
 			}
 		}
 		public static uint TypeView
 		{
 			get
 			{
-				return LiveSyncNative.agp;
+				return LiveSyncNative.ElementTypeView;
 			}
 		}
 		/// <summary>

@@ -51,10 +51,10 @@ namespace LiveSync.Collada
 		{
 			if (string.IsNullOrEmpty(settings.OutputFileName) || document == null) return false;
 			var elements = document.Elements.Values.OrderBy(e => e.Id).ToList();
-			var meshes = elements.Where(e => e.Type == LiveSyncNative.agn).ToList();
-			var materials = elements.Where(e => e.Type == LiveSyncNative.agw).ToList();
-			var lights = settings.ExportLights ? elements.Where(e => e.Type == LiveSyncNative.agr).ToList() : new();
-			var cameras = elements.Where(e => e.Type == LiveSyncNative.agt).ToList();
+			var meshes = elements.Where(e => e.Type == LiveSyncNative.ElementTypeMesh).ToList();
+			var materials = elements.Where(e => e.Type == LiveSyncNative.ElementTypeMaterial).ToList();
+			var lights = settings.ExportLights ? elements.Where(e => e.Type == LiveSyncNative.ElementTypeLight).ToList() : new();
+			var cameras = elements.Where(e => e.Type == LiveSyncNative.ElementTypeCamera).ToList();
 
 			var effects = new XElement(ns + "library_effects");
 			var libMaterials = new XElement(ns + "library_materials");

@@ -8,7 +8,7 @@ using LiveSync;
 public static unsafe partial class LiveSyncNative
 {
 	// Element type codes.
-	public static uint agm = 1, agn = 2, ago = 3, agp = 4, agq = 5, agr = 6, ags = 7, agt = 8, agu = 9, agv = 10, agw = 11;
+	public static uint ElementTypeTexture = 1, ElementTypeMesh = 2, ElementTypeEnvironment = 3, ElementTypeView = 4, ElementTypeStats = 5, ElementTypeLight = 6, ElementTypeHeader = 7, ElementTypeCamera = 8, ElementTypeHierarchy = 9, ElementTypeAnimation = 10, ElementTypeMaterial = 11;
 
 	public static void* @new(ulong size) => NativeMemory.AllocZeroed((nuint)size);
 	public static void @delete(void* block, ulong size) => Handles.Free(block);
