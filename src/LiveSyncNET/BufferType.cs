@@ -1,9 +1,9 @@
 /*
  * Wraps a native buffer type descriptor. Each constructor allocates native storage with
- * LiveSyncNative.@new and initializes it through LiveSyncNative.bzb, either from a MeshBufferSemantic or from a
- * raw UInt64. The explicit conversion reads the value back through LiveSyncNative.bzc, and Dispose
- * deletes the storage. A null allocation leaves live_type null, which the conversion and Dispose
- * both accept.
+ * LiveSyncNative.@new and initializes it through LiveSyncNative.InitBufferType, either from a
+ * MeshBufferSemantic or from a raw UInt64. The explicit conversion reads the value back through
+ * LiveSyncNative.GetBufferTypeValue, and Dispose deletes the storage. A null allocation leaves
+ * live_type null, which the conversion and Dispose both accept.
  */
 using LiveSync;
 using System;
@@ -30,15 +30,15 @@ namespace LiveSyncNET
 			LiveSync.BufferType* to_delete = (LiveSync.BufferType*)LiveSyncNative.@new(8);
 			LiveSync.BufferType* return_value;
 			bool should_delete = false;
-			// should_delete becomes true only after bzb returns, so the finally deletes the new
-			// storage only when bzb throws, and the exception still propagates.
+			// should_delete becomes true only after InitBufferType returns, so the finally deletes the new
+			// storage only when InitBufferType throws, and the exception still propagates.
 			try
 			{
 				if (to_delete != null)
 				{
 					// The semantic is cast to the native enum, so its numeric values must match
 					// the native ones.
-					return_value = LiveSyncNative.bzb(to_delete, (LiveSync.MeshBufferSemantic)buffer_semantic);
+					return_value = LiveSyncNative.InitBufferType(to_delete, (LiveSync.MeshBufferSemantic)buffer_semantic);
 					should_delete = true;
 				}
 				else
@@ -67,7 +67,7 @@ namespace LiveSyncNET
 			{
 				if (to_delete != null)
 				{
-					return_value = LiveSyncNative.bzb(to_delete, type);
+					return_value = LiveSyncNative.InitBufferType(to_delete, type);
 					should_delete = true;
 				}
 				else
@@ -105,7 +105,7 @@ namespace LiveSyncNET
 				var other_live_type = type.live_type;
 				if (other_live_type != null)
 				{
-					return LiveSyncNative.bzc(other_live_type);
+					return LiveSyncNative.GetBufferTypeValue(other_live_type);
 				}
 			}
 			return 0;

@@ -251,7 +251,7 @@ namespace LiveSyncNET
 		private void ReleaseNative()
 		{
 			if (ptr_asset != null)
-				LiveSyncNative.asb((std.NativeObject*)ptr_asset);
+				LiveSyncNative.DestroyNativeObject((std.NativeObject*)ptr_asset);
 			ptr_asset = null;
 			live_asset = null;
 			live_properties = null;

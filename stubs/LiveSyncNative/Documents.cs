@@ -128,9 +128,9 @@ namespace LiveSync
 
 public static unsafe partial class LiveSyncNative
 {
-	public static LiveSync.BufferType* bzb(LiveSync.BufferType* type, LiveSync.MeshBufferSemantic semantic) { type->value = (ulong)semantic; return type; }
-	public static LiveSync.BufferType* bzb(LiveSync.BufferType* type, ulong value) { type->value = value; return type; }
-	public static ulong bzc(LiveSync.BufferType* type) => type->value;
+	public static LiveSync.BufferType* InitBufferType(LiveSync.BufferType* type, LiveSync.MeshBufferSemantic semantic) { type->value = (ulong)semantic; return type; }
+	public static LiveSync.BufferType* InitBufferType(LiveSync.BufferType* type, ulong value) { type->value = value; return type; }
+	public static ulong GetBufferTypeValue(LiveSync.BufferType* type) => type->value;
 
 	public static Guid CreateAndOpenBuffer(ulong type, ulong data_size, ulong info_size, Guid id)
 	{
@@ -159,7 +159,7 @@ public static unsafe partial class LiveSyncNative
 
 	public static List<LiveSync.DocumentData> ListDocuments(LiveSync.DocumentType type, LiveSync.ActApp.ActAppType app) => LiveSync.Documents.Matching(type, app).ToList();
 
-	public static void asb(std.NativeObject* block) => LiveSync.Handles.Free(block);
+	public static void DestroyNativeObject(std.NativeObject* block) => LiveSync.Handles.Free(block);
 	public static void ResetProperties(LiveSync.Properties* properties) => properties->clear_all_properties();
 
 	private static readonly int* logger = NewLogger();

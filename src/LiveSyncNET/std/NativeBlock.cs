@@ -1,6 +1,6 @@
 /*
  * Declares a 64-byte opaque value type for a native object, whose NativeDestroy passes its own
- * address to LiveSyncNative.asb as a NativeObject pointer.
+ * address to LiveSyncNative.DestroyNativeObject as a NativeObject pointer.
  */
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -18,7 +18,7 @@ namespace std
 		[SpecialName()]
 		public unsafe static void NativeDestroy(NativeBlock* block)
 		{
-			LiveSyncNative.asb((NativeObject*)block);
+			LiveSyncNative.DestroyNativeObject((NativeObject*)block);
 		}
 	}
 }
