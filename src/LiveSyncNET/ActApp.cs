@@ -49,31 +49,31 @@ namespace LiveSyncNET
         {
             // The enum is cast straight to the native type, so both enums must keep the same
             // numeric values.
-            return LiveSyncNative.IsActAppFeatureEnabled((LiveSync.ActApp.ActAppFeatures)(features), (uint)(process_id));
+            return LiveSyncNative.SetAppFeatures((LiveSync.ActApp.ActAppFeatures)(features), (uint)(process_id));
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetAppFeatures(ActAppFeatures features)
         {
             // A process id of 0 is passed when none is given, and the native side reads it that
             // way.
-            return LiveSyncNative.IsActAppFeatureEnabled((LiveSync.ActApp.ActAppFeatures)(features), 0);
+            return LiveSyncNative.SetAppFeatures((LiveSync.ActApp.ActAppFeatures)(features), 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool AddAppFeatures(ActAppFeatures features_to_add, int process_id)
         {
             // A negative process id wraps when cast to uint, for example -1 becomes 4294967295.
-            return LiveSyncNative.IsFeatureAvailable((LiveSync.ActApp.ActAppFeatures)(features_to_add), (uint)(process_id));
+            return LiveSyncNative.AddAppFeatures((LiveSync.ActApp.ActAppFeatures)(features_to_add), (uint)(process_id));
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool AddAppFeatures(ActAppFeatures features_to_add)
         {
-            return LiveSyncNative.IsFeatureAvailable((LiveSync.ActApp.ActAppFeatures)(features_to_add), 0);
+            return LiveSyncNative.AddAppFeatures((LiveSync.ActApp.ActAppFeatures)(features_to_add), 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool RemoveAppFeatures(ActAppFeatures features_to_remove, int process_id)
         {
             // The cast to uint wraps a negative process id here as well.
-            return LiveSyncNative.IsActAppFeatureSet((LiveSync.ActApp.ActAppFeatures)(features_to_remove), (uint)(process_id));
+            return LiveSyncNative.RemoveAppFeatures((LiveSync.ActApp.ActAppFeatures)(features_to_remove), (uint)(process_id));
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool RemoveAppFeatures(ActAppFeatures features_to_remove)

@@ -104,7 +104,7 @@ namespace LiveSyncNET
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool RemoveAll()
         {
-            return LiveSyncNative.IsDefaultState();
+            return LiveSyncNative.RemoveAllListeners();
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -114,7 +114,7 @@ namespace LiveSyncNET
             )
         {
             // Both ids go to the native side unchanged, and its boolean result is returned as is.
-            return LiveSyncNative.CompareGuidPair(notification_id, notification_data);
+            return LiveSyncNative.NotifyListeners(notification_id, notification_data);
         }
     }
 }

@@ -106,11 +106,11 @@ public static unsafe partial class LiveSyncNative
 	}
 
 	/// <summary>Sets the features of the process's apps.</summary>
-	public static bool IsActAppFeatureEnabled(LiveSync.ActApp.ActAppFeatures features, uint process_id) => ChangeFeatures(process_id, _ => features);
+	public static bool SetAppFeatures(LiveSync.ActApp.ActAppFeatures features, uint process_id) => ChangeFeatures(process_id, _ => features);
 	/// <summary>Adds features to the process's apps.</summary>
-	public static bool IsFeatureAvailable(LiveSync.ActApp.ActAppFeatures features, uint process_id) => ChangeFeatures(process_id, f => f | features);
+	public static bool AddAppFeatures(LiveSync.ActApp.ActAppFeatures features, uint process_id) => ChangeFeatures(process_id, f => f | features);
 	/// <summary>Removes features from the process's apps.</summary>
-	public static bool IsActAppFeatureSet(LiveSync.ActApp.ActAppFeatures features, uint process_id) => ChangeFeatures(process_id, f => f & ~features);
+	public static bool RemoveAppFeatures(LiveSync.ActApp.ActAppFeatures features, uint process_id) => ChangeFeatures(process_id, f => f & ~features);
 
 	public static List<IntPtr> ListApps(bool installed)
 	{
@@ -137,7 +137,7 @@ public static unsafe partial class LiveSyncNative
 	public static HWND__* MainWindowHandle;
 	public static void DestroyWindow(HWND__* hwnd) { if (hwnd == MainWindowHandle) MainWindowHandle = null; }
 	/// <summary>Removes every listener; true when there were none left to remove.</summary>
-	public static bool IsDefaultState() { LiveSync.ActApp.Listeners.Clear(); return true; }
+	public static bool RemoveAllListeners() { LiveSync.ActApp.Listeners.Clear(); return true; }
 	/// <summary>Calls every listener with the notification; false when none is registered.</summary>
-	public static bool CompareGuidPair(ulong id, ulong data) => LiveSync.ActApp.CallListeners(id, data);
+	public static bool NotifyListeners(ulong id, ulong data) => LiveSync.ActApp.CallListeners(id, data);
 }
