@@ -19,7 +19,7 @@ namespace LiveSyncNET
         /// Native signature a notification callback must match; the text argument arrives as a raw
         /// native string pointer, so it is only valid during the call.
         /// </summary>
-        public unsafe delegate long NativeCallback(ulong notification_id, ulong notification_data, std.dd* notification_text);
+        public unsafe delegate long NativeCallback(ulong notification_id, ulong notification_data, std.wstring* notification_text);
 
         protected NotificationListenerCallback.ListenerDelegate managed_callback;
         protected System.Runtime.InteropServices.GCHandle gch_managed;

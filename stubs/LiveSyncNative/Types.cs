@@ -86,7 +86,7 @@ namespace std
 	public struct NativeObject { internal int handle; }
 	public struct NativeBlock32B { internal int handle; }
 	public struct AssetSharedPtr { internal int handle; }
-	public struct dd { internal int handle; }
+	public struct wstring { internal int handle; }
 }
 
 public struct HWND__ { internal int unused; }
