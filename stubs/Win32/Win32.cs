@@ -39,7 +39,7 @@ namespace Windows.Win32.Foundation
 namespace Windows.Win32.System.Console
 {
 	public enum STD_HANDLE : uint { STD_INPUT_HANDLE = unchecked((uint)-10), STD_OUTPUT_HANDLE = unchecked((uint)-11), STD_ERROR_HANDLE = unchecked((uint)-12) }
-	[Flags] public enum CONSOLE_MODE : uint { ENABLE_PROCESSED_INPUT = 1, ENABLE_LINE_INPUT = 2, ENABLE_ECHO_INPUT = 4 }
+	[Flags] public enum CONSOLE_MODE : uint { ENABLE_PROCESSED_INPUT = 1, ENABLE_LINE_INPUT = 2, ENABLE_VIRTUAL_TERMINAL_PROCESSING = 4 }
 }
 
 namespace Windows.Win32.Graphics.Gdi

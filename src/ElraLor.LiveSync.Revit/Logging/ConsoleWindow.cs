@@ -32,7 +32,7 @@ public static class ConsoleWindow
         using var consoleHandle = PInvoke.GetStdHandle_SafeHandle(STD_HANDLE.STD_OUTPUT_HANDLE);
         // The mode is left unchanged when there is no console or output is redirected.
         if (PInvoke.GetConsoleMode(consoleHandle, out var consoleMode))
-            PInvoke.SetConsoleMode(consoleHandle, consoleMode | CONSOLE_MODE.ENABLE_ECHO_INPUT);
+            PInvoke.SetConsoleMode(consoleHandle, consoleMode | CONSOLE_MODE.ENABLE_VIRTUAL_TERMINAL_PROCESSING);
     }
 
     public static bool HasColorsEnabled()
@@ -45,6 +45,6 @@ public static class ConsoleWindow
             return false;
         }
 
-        return (consoleMode & CONSOLE_MODE.ENABLE_ECHO_INPUT) != 0;
+        return (consoleMode & CONSOLE_MODE.ENABLE_VIRTUAL_TERMINAL_PROCESSING) != 0;
     }
 }
