@@ -264,16 +264,16 @@ public class LorderoApplication : IExternalApplication
     /// </summary>
     class LateStartEvent : IExternalEventHandler
     {
-        Action<UIApplication> hm;
+        Action<UIApplication> method;
 
         public LateStartEvent(Action<UIApplication> method)
         {
-            hm = method;
+            this.method = method;
         }
 
         public void Execute(UIApplication app)
         {
-            hm(app);
+            method(app);
         }
 
         public string GetName()

@@ -47,21 +47,21 @@ public class RevitLiveUi : IRevitLiveUi
 
 	private class SpinnerWindowImpl : ISpinnerWindow, IDisposable
 	{
-		private readonly SpinnerWindow ih;
+		private readonly SpinnerWindow window;
 
 		public SpinnerWindowImpl(SpinnerWindow window)
 		{
-			ih = window;
+			this.window = window;
 		}
 
 		public void Dispose()
 		{
-			ih.Dispose();
+			window.Dispose();
 		}
 
 		public void SetMessage(string message)
 		{
-			ih.Message = message;
+			window.Message = message;
 		}
 	}
 
