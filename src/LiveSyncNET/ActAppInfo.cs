@@ -55,12 +55,10 @@ namespace LiveSyncNET {
    public ActAppInfoPredicateHelper(ActAppInfo.PredicateDelegate cb)
    {
       // Each helper pins at most one delegate.
-      managed_callback = null;
       managed_callback = cb;
       // A null callback allocates no handle. IsAllocated stays false, so freeing it is skipped.
       if (cb != null) {
-         GCHandle tmp = GCHandle.Alloc(managed_callback);
-         gch_managed = tmp;
+         gch_managed = GCHandle.Alloc(managed_callback);
       }
       GC.KeepAlive(this);
    }

@@ -18,8 +18,7 @@ namespace LiveSyncNET
         {
             if (ref_source.key != null)
             {
-                LiveSync.AnimationKey* raw_anim_key = ref_source.key;
-                raw_anim_key->delete();
+                ref_source.key->delete();
             }
             // Nulling the pointer makes repeated Dispose calls harmless and switches the accessors
             // to their fallback values.

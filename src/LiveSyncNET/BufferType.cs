@@ -91,8 +91,7 @@ namespace LiveSyncNET
 			// nothing.
 			if (live_type != null)
 			{
-				var pointer_to_delete = live_type;
-				LiveSyncNative.delete(pointer_to_delete, 8);
+				LiveSyncNative.delete(live_type, 8);
 			}
 			live_type = null;
 		}

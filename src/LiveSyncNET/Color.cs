@@ -206,8 +206,7 @@ namespace LiveSyncNET
         {
             if (ref_source.color != null)
             {
-                LiveSync.Color* raw_color = ref_source.color;
-                raw_color->delete();
+                ref_source.color->delete();
             }
             ref_source.color = null;
         }

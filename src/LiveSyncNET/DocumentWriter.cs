@@ -51,8 +51,7 @@ namespace LiveSyncNET
 			{
 				// Deletion goes by id, so the id overload decides whether the element exists and
 				// what is returned.
-				var tmp_element = element.ElementId;
-				return_value = DeleteElement(tmp_element);
+				return_value = DeleteElement(element.ElementId);
 			}
 			else
 			{

@@ -76,8 +76,7 @@ namespace LiveSyncNET
 			// Dispose deletes nothing.
 			if(node != null)
 			{
-				var pointer_to_delete = node;
-				LiveSyncNative.delete(pointer_to_delete, 1128);
+				LiveSyncNative.delete(node, 1128);
 			}
 			node = null;
 		}
@@ -137,8 +136,7 @@ namespace LiveSyncNET
 				// The native buffer is reset before its memory is deleted, and the field is nulled
 				// so later calls see no buffer.
 				source->reset();
-				var pointer_to_delete = source;
-				LiveSyncNative.delete(pointer_to_delete, 32);
+				LiveSyncNative.delete(source, 32);
 				source = null;
 			}
 			GC.KeepAlive(this);

@@ -25,14 +25,12 @@ namespace LiveSyncNET
 
         public LoggerConsoleHelper(LoggerConsoleDelegate cb)
         {
-            managed_callback = null;
             managed_callback = cb;
             // A null callback gets no handle, and Dispose then frees nothing.
-            if ((System.MulticastDelegate)cb != (System.MulticastDelegate)null)
+            if (cb != null)
             {
                 // The handle keeps the delegate reachable until Dispose frees it.
-                System.Runtime.InteropServices.GCHandle gch = System.Runtime.InteropServices.GCHandle.Alloc(managed_callback);
-                gch_managed = gch;
+                gch_managed = System.Runtime.InteropServices.GCHandle.Alloc(managed_callback);
             }
             GC.KeepAlive(this);
         }

@@ -30,14 +30,12 @@ namespace LiveSyncNET
         /// </summary>
         public NotificationListenerCallbackHelper(NotificationListenerCallback.ListenerDelegate cb)
         {
-            managed_callback = null;
             managed_callback = cb;
-            if ((System.MulticastDelegate)cb != (System.MulticastDelegate)null)
+            if (cb != null)
             {
                 // The handle keeps the delegate reachable while native code may still call it; it
                 // stays pinned in memory until Dispose frees it.
-                System.Runtime.InteropServices.GCHandle gch = System.Runtime.InteropServices.GCHandle.Alloc(managed_callback);
-                gch_managed = gch;
+                gch_managed = System.Runtime.InteropServices.GCHandle.Alloc(managed_callback);
             }
             // Holds this instance alive until the handle field is assigned, so a finalizer cannot
             // run on a half-built object.

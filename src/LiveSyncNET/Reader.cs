@@ -18,11 +18,11 @@ namespace LiveSyncNET
         internal unsafe LiveSync.StatsReader* stats_reader;
         private unsafe void __dispose()
         {
-            stats_reader = (LiveSync.StatsReader*)(0);
+            stats_reader = null;
         }
         private unsafe void __destroy()
         {
-            stats_reader = (LiveSync.StatsReader*)(0);
+            stats_reader = null;
         }
         /// <summary>
         /// Pointer reset first, then base cleanup inside finally.
@@ -68,11 +68,11 @@ namespace LiveSyncNET
         internal unsafe LiveSync.TextureReader* texture_reader;
         private unsafe void __dispose()
         {
-            texture_reader = (LiveSync.TextureReader*)(0);
+            texture_reader = null;
         }
         private unsafe void __destroy()
         {
-            texture_reader = (LiveSync.TextureReader*)(0);
+            texture_reader = null;
         }
         /// <summary>
         /// Pointer reset first, then base cleanup inside finally.
@@ -118,11 +118,11 @@ namespace LiveSyncNET
         internal unsafe LiveSync.ViewReader* view_reader;
         private unsafe void __dispose()
         {
-            view_reader = (LiveSync.ViewReader*)(0);
+            view_reader = null;
         }
         private unsafe void __destroy()
         {
-            view_reader = (LiveSync.ViewReader*)(0);
+            view_reader = null;
         }
         /// <summary>
         /// Pointer reset first, then base cleanup inside finally.

@@ -23,8 +23,7 @@ namespace LiveSyncNET
             if (live_mapping != null)
             {
                 // Delete the texture mapping
-                LiveSync.TextureMapping* raw_mapping = live_mapping;
-                raw_mapping->delete();
+                live_mapping->delete();
             }
 
             live_mapping = null;

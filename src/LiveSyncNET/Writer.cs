@@ -14,11 +14,11 @@ namespace LiveSyncNET
         internal unsafe LiveSync.StatsWriter* stats_writer;
         private unsafe void __dispose()
         {
-            stats_writer = (LiveSync.StatsWriter*)(0);
+            stats_writer = null;
         }
         private unsafe void __destroy()
         {
-            stats_writer = (LiveSync.StatsWriter*)(0);
+            stats_writer = null;
         }
         /// <summary>
         /// Pointer reset first, then base cleanup inside finally.
@@ -64,11 +64,11 @@ namespace LiveSyncNET
         internal unsafe LiveSync.TextureWriter* texture_writer;
         private unsafe void __dispose()
         {
-            texture_writer = (LiveSync.TextureWriter*)(0);
+            texture_writer = null;
         }
         private unsafe void __destroy()
         {
-            texture_writer = (LiveSync.TextureWriter*)(0);
+            texture_writer = null;
         }
         /// <summary>
         /// Pointer reset first, then base cleanup inside finally.
@@ -114,11 +114,11 @@ namespace LiveSyncNET
         internal unsafe LiveSync.ViewWriter* view_writer;
         private unsafe void __dispose()
         {
-            view_writer = (LiveSync.ViewWriter*)(0);
+            view_writer = null;
         }
         private unsafe void __destroy()
         {
-            view_writer = (LiveSync.ViewWriter*)(0);
+            view_writer = null;
         }
         /// <summary>
         /// Pointer reset first, then base cleanup inside finally.

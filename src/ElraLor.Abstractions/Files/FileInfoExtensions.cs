@@ -21,7 +21,7 @@ public static class FileInfoExtensions {
     {
         using (var stream = file.CreateReadStream()) {
             using (var reader = new StreamReader(stream, Encoding.UTF8)) {
-                return new StreamReader(stream).ReadToEnd();
+                return reader.ReadToEnd();
             }  
         }
     }
