@@ -37,7 +37,7 @@ namespace ElraLor.LiveSync.Revit
             {
                 // CreateSubKey makes the key on first run so loading still gets a key;
                 // SaveToRegistry only opens it and writes nothing if it is absent.
-                using (IRegistryKey regKey = registryProvider.CurrentUser.CreateSubKey("Software\\Act-3D\\PluginForRevit"))
+                using (IRegistryKey regKey = registryProvider.CurrentUser.CreateSubKey(OptionsGlobal.RegKeyName))
                 {
                     if (regKey != null)
                     {
@@ -62,7 +62,7 @@ namespace ElraLor.LiveSync.Revit
         {
             try
             {
-                using (IRegistryKey regKey = registryProvider.CurrentUser.OpenSubKey("Software\\Act-3D\\PluginForRevit", true))
+                using (IRegistryKey regKey = registryProvider.CurrentUser.OpenSubKey(OptionsGlobal.RegKeyName, true))
                 {
                     if (regKey != null)
                     {

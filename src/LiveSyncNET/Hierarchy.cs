@@ -64,10 +64,7 @@ namespace LiveSyncNET
 	}
 	public sealed class HierarchyNode : IDisposable
 	{
-		/// <summary>
-		/// This value equals UInt64.MaxValue, the largest UInt64.
-		/// </summary>
-		public const UInt64 InvalidNodeId = 18446744073709551615;
+		public const UInt64 InvalidNodeId = UInt64.MaxValue;
 		internal unsafe LiveSync.HierarchyNode* node = null;
 
 		private unsafe void native_dispose()
