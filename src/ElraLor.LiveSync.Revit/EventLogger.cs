@@ -14,7 +14,7 @@ public class EventLogger
 {
     public EventLogger(UIControlledApplication application, ILogger<EventLogger> logger)
     {
-        ap = application;
+        this.application = application;
         this.logger = logger;
         // Checked once here; every later escape sequence is either always or never emitted for the
         // life of this instance.
@@ -23,54 +23,54 @@ public class EventLogger
 
     public void StartLogging ()
     {
-        ap.ApplicationClosing += (sender, args) => 
+        application.ApplicationClosing += (sender, args) => 
             Log($"{Name (args)}");
 
-        ap.ViewActivating += (sender, args) =>
+        application.ViewActivating += (sender, args) =>
             Log($"{Name (args)}: {args.CurrentActiveView?.Name} -> {args.NewActiveView?.Name}");
-        ap.ViewActivated += (sender, args) =>
+        application.ViewActivated += (sender, args) =>
             Log($"{Name (args)}: {args.PreviousActiveView?.Name} -> {args.CurrentActiveView?.Name}");
 
-        ap.ControlledApplication.ApplicationInitialized += (sender, args) =>
+        application.ControlledApplication.ApplicationInitialized += (sender, args) =>
             Log($"{Name (args)}");
 
         // doc create/open/save
-        ap.ControlledApplication.DocumentCreating += (sender, args) =>
+        application.ControlledApplication.DocumentCreating += (sender, args) =>
             Log($"{Name (args)}: {args.DocumentType} {args.Template}");
-        ap.ControlledApplication.DocumentCreated += (sender, args) =>
+        application.ControlledApplication.DocumentCreated += (sender, args) =>
             Log(Name (args) + ": " + args.Document?.Title);
 
-        ap.ControlledApplication.DocumentOpening += (sender, args) =>
+        application.ControlledApplication.DocumentOpening += (sender, args) =>
             Log($"{Name (args)}: {args.DocumentType} {args.PathName}");
-        ap.ControlledApplication.DocumentOpened += (sender, args) =>
+        application.ControlledApplication.DocumentOpened += (sender, args) =>
             Log(Name (args) + ": " + args.Document?.Title);
 
-        ap.ControlledApplication.DocumentSaving += (sender, args) =>
+        application.ControlledApplication.DocumentSaving += (sender, args) =>
             Log(Name (args) + ": " + args.Document.Title);
-        ap.ControlledApplication.DocumentSaved += (sender, args) =>
+        application.ControlledApplication.DocumentSaved += (sender, args) =>
             Log(Name (args) + ": " + args.Document.Title);
-        ap.ControlledApplication.DocumentSavingAs += (sender, args) =>
+        application.ControlledApplication.DocumentSavingAs += (sender, args) =>
             Log($"{Name (args)}: {args.Document.Title} -> {args.PathName}");
-        ap.ControlledApplication.DocumentSavedAs += (sender, args) =>
+        application.ControlledApplication.DocumentSavedAs += (sender, args) =>
             Log($"{Name (args)}: {args.Document.Title} {args.OriginalPath} -> {args.Document.PathName}");
 
-        ap.ControlledApplication.DocumentClosing += (sender, args) =>
+        application.ControlledApplication.DocumentClosing += (sender, args) =>
             Log($"{Name (args)}: {args.DocumentId}, {args.Document.Title}");
-        ap.ControlledApplication.DocumentClosed += (sender, args) =>
+        application.ControlledApplication.DocumentClosed += (sender, args) =>
             Log($"{Name (args)}: {args.DocumentId}");
 
-        ap.ControlledApplication.DocumentSynchronizingWithCentral += (sender, args) =>
+        application.ControlledApplication.DocumentSynchronizingWithCentral += (sender, args) =>
             Log(Name (args) + ": " + args.Document.Title);
-        ap.ControlledApplication.DocumentSynchronizedWithCentral += (sender, args) =>
+        application.ControlledApplication.DocumentSynchronizedWithCentral += (sender, args) =>
             Log(Name (args) + ": " + args.Document.Title);
 
-        ap.ControlledApplication.DocumentReloadingLatest += (sender, args) =>
+        application.ControlledApplication.DocumentReloadingLatest += (sender, args) =>
             Log(Name (args) + ": " + args.Document.Title);
-        ap.ControlledApplication.DocumentReloadedLatest += (sender, args) =>
+        application.ControlledApplication.DocumentReloadedLatest += (sender, args) =>
             Log(Name (args) + ": " + args.Document.Title);
 
         // document changed
-        ap.ControlledApplication.DocumentChanged += (sender, args) =>
+        application.ControlledApplication.DocumentChanged += (sender, args) =>
         {
             Document? doc = args.GetDocument();
             StringBuilder sb = new StringBuilder();
@@ -170,7 +170,7 @@ public class EventLogger
             Color(ConsoleColor.DarkGray) + name + ColorReset;
     }
 
-    UIControlledApplication ap;
+    UIControlledApplication application;
     ILogger<EventLogger> logger;
     private readonly bool hasConsoleColors;
 }
