@@ -34,7 +34,7 @@ namespace LiveSyncNET
             }
             GC.KeepAlive(this);
         }
-        private void __dispose()
+        private void native_dispose()
         {
             // Guarded so that repeated Dispose calls are harmless.
             if (gch_managed.IsAllocated)
@@ -47,7 +47,7 @@ namespace LiveSyncNET
         {
             if (disposing)
             {
-                __dispose();
+                native_dispose();
             }
         }
         public void Dispose()

@@ -41,7 +41,7 @@ namespace LiveSyncNET
             // run on a half-built object.
             GC.KeepAlive(this);
         }
-        private void __dispose()
+        private void native_dispose()
         {
             // Guarded so a second Dispose, or one after a null delegate, does not free an
             // unallocated handle.
@@ -59,7 +59,7 @@ namespace LiveSyncNET
         {
             if (disposing)
             {
-                __dispose();
+                native_dispose();
             }
         }
         public void Dispose()

@@ -16,11 +16,11 @@ namespace LiveSyncNET
     public sealed class StatsReader : ElementReader
     {
         internal unsafe LiveSync.StatsReader* stats_reader;
-        private unsafe void __dispose()
+        private unsafe void native_dispose()
         {
             stats_reader = null;
         }
-        private unsafe void __destroy()
+        private unsafe void native_finalize()
         {
             stats_reader = null;
         }
@@ -34,7 +34,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __dispose();
+                    native_dispose();
                 }
                 finally
                 {
@@ -45,7 +45,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __destroy();
+                    native_finalize();
                 }
                 finally
                 {
@@ -66,11 +66,11 @@ namespace LiveSyncNET
         /// After Dispose this is null, so texture reads must check it before use.
         /// </summary>
         internal unsafe LiveSync.TextureReader* texture_reader;
-        private unsafe void __dispose()
+        private unsafe void native_dispose()
         {
             texture_reader = null;
         }
-        private unsafe void __destroy()
+        private unsafe void native_finalize()
         {
             texture_reader = null;
         }
@@ -84,7 +84,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __dispose();
+                    native_dispose();
                 }
                 finally
                 {
@@ -95,7 +95,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __destroy();
+                    native_finalize();
                 }
                 finally
                 {
@@ -116,11 +116,11 @@ namespace LiveSyncNET
         /// After Dispose this is null, so view reads must check it before use.
         /// </summary>
         internal unsafe LiveSync.ViewReader* view_reader;
-        private unsafe void __dispose()
+        private unsafe void native_dispose()
         {
             view_reader = null;
         }
-        private unsafe void __destroy()
+        private unsafe void native_finalize()
         {
             view_reader = null;
         }
@@ -134,7 +134,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __dispose();
+                    native_dispose();
                 }
                 finally
                 {
@@ -145,7 +145,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __destroy();
+                    native_finalize();
                 }
                 finally
                 {

@@ -17,7 +17,7 @@ namespace LiveSyncNET
         /// </summary>
         internal unsafe LiveSync.Ui.SpinnerWindow* spinner_window;
 
-        private void __dispose()
+        private void native_dispose()
         {
             close();
         }

@@ -12,11 +12,11 @@ namespace LiveSyncNET
         /// Statistics element writer wrapping a raw native pointer.
         /// </summary>
         internal unsafe LiveSync.StatsWriter* stats_writer;
-        private unsafe void __dispose()
+        private unsafe void native_dispose()
         {
             stats_writer = null;
         }
-        private unsafe void __destroy()
+        private unsafe void native_finalize()
         {
             stats_writer = null;
         }
@@ -30,7 +30,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __dispose();
+                    native_dispose();
                 }
                 finally
                 {
@@ -41,7 +41,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __destroy();
+                    native_finalize();
                 }
                 finally
                 {
@@ -62,11 +62,11 @@ namespace LiveSyncNET
         /// After Dispose this is null, so texture writes must check it before use.
         /// </summary>
         internal unsafe LiveSync.TextureWriter* texture_writer;
-        private unsafe void __dispose()
+        private unsafe void native_dispose()
         {
             texture_writer = null;
         }
-        private unsafe void __destroy()
+        private unsafe void native_finalize()
         {
             texture_writer = null;
         }
@@ -80,7 +80,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __dispose();
+                    native_dispose();
                 }
                 finally
                 {
@@ -91,7 +91,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __destroy();
+                    native_finalize();
                 }
                 finally
                 {
@@ -112,11 +112,11 @@ namespace LiveSyncNET
         /// After Dispose this is null, so view writes must check it before use.
         /// </summary>
         internal unsafe LiveSync.ViewWriter* view_writer;
-        private unsafe void __dispose()
+        private unsafe void native_dispose()
         {
             view_writer = null;
         }
-        private unsafe void __destroy()
+        private unsafe void native_finalize()
         {
             view_writer = null;
         }
@@ -130,7 +130,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __dispose();
+                    native_dispose();
                 }
                 finally
                 {
@@ -141,7 +141,7 @@ namespace LiveSyncNET
             {
                 try
                 {
-                    __destroy();
+                    native_finalize();
                 }
                 finally
                 {
