@@ -128,10 +128,9 @@ namespace LiveSyncNET
 				m_handle = handle;
 				// The handle must already have had SafeBuffer.Initialize called, because
 				// ByteLength throws otherwise.
-				var num = handle.ByteLength;
 				// The view starts at offset 0 and spans the whole buffer read-write; for example,
 				// a 256-byte buffer gives a capacity of 256.
-				Initialize(m_handle, 0L, (long)num, FileAccess.ReadWrite);
+				Initialize(m_handle, 0L, (long)handle.ByteLength, FileAccess.ReadWrite);
 				GC.KeepAlive(this);
 				m_InitializeCalled = true;
 			}
